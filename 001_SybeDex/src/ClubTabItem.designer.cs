@@ -1,0 +1,14 @@
+namespace SybeDex
+{
+	public class ClubTabItem
+	{
+		public ClubTabItem()
+		{
+		}
+
+		public string Title { get; set; }
+
+		public MatchState Type { get; set; }
+	}
+
+}

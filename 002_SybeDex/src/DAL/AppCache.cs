@@ -1,0 +1,8 @@
+using Freed.CacheProvider;
+
+namespace SybeDex.DAL
+{
+    class AppCache : CacheProvider 
+    {
+    }
+}
