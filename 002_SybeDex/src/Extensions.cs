@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
 using System.Xml.Linq;
 using Android.Content;
 using Android.Webkit;
@@ -219,6 +221,23 @@ namespace SybeDex
 
         private static void ReportError(Exception ex)
         {
+        }
+
+        /// <summary>
+        /// The items in a new random order.
+        /// </summary>
+        public static IEnumerable<T> RandomList<T>(this IEnumerable<T> list)
+        {
+            var random = new Random();
+            return list.OrderBy(item => random.Next()).ToList();
+        }
+
+        /// <summary>
+        /// The task as a plain Task, with its own status and exception.
+        /// </summary>
+        public static Task DiscardResult(this Task<object> task)
+        {
+            return task;
         }
 
         public static string TryGetElementValue( this XElement parentEl, string elementName, string defaultValue = null)

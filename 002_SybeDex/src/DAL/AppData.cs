@@ -786,7 +786,7 @@ namespace SybeDex.DAL
         }
 
         //Mediabestanden
-        if (filters.Contains(NewsItemType.MediaPhoto) || filters.Contains(NewsItemType.MediaVideo) || filters.Length == 0)
+        if (filters.Contains(NewsItemType.INSTAGRAM) || filters.Contains(NewsItemType.YOUTUBE) || filters.Length == 0)
         {
             List<Media> mediabestanden = ApiGetMedia();
             if (mediabestanden != null)
@@ -834,7 +834,7 @@ namespace SybeDex.DAL
         }
 
         //RSSFeed
-        if (filters.Contains(NewsItemType.Rss) || filters.Length == 0)
+        if (filters.Contains(NewsItemType.RSS) || filters.Length == 0)
         {
             List<RSSEntry> rssfeed = ParseRSSFeed();
             if (rssfeed != null)
@@ -861,7 +861,7 @@ namespace SybeDex.DAL
         }
 
         //Twitter
-        if (filters.Contains(NewsItemType.Twitter) || filters.Length == 0)
+        if (filters.Contains(NewsItemType.TWITTER) || filters.Length == 0)
         {
             List<Tweet> tweets = ParseTwitter();
             if (tweets != null)
@@ -875,7 +875,7 @@ namespace SybeDex.DAL
 
         // Items whose type could not be determined are dropped, and all sources are merged into
         // one timeline, newest first.
-        result = result.Where(item => item.Type != NewsItemType.Unknown).OrderByDescending(item => item.Date).ToList();
+        result = result.Where(item => item.Type != NewsItemType.UNKNOWN).OrderByDescending(item => item.Date).ToList();
         return result;
     }
 

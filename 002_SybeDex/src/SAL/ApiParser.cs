@@ -63,13 +63,13 @@ namespace SybeDex.SAL
 		}
 
 		private readonly string _baseUrl = "http://clubapp.example/GetData.aspx";
-		private readonly RestClient _restClient;
+		private readonly RestSharp.RestClient _restClient;
 		private static readonly ApiParser _instance = new ApiParser();
 
 		public ApiParser()
 		{
 			_baseUrl = @"http://clubapp.example/GetData.aspx";
-			_restClient = new RestClient(_baseUrl);
+			_restClient = new RestSharp.RestClient(_baseUrl);
 			// Sent as a header on every request made through this client.
 			_restClient.AddDefaultHeader("x-apikey", "YOUR-API-KEY");
 		}

@@ -1,0 +1,8 @@
+namespace SybeDex.BL
+{
+	public enum CompetitieType
+	{
+		Onbekend,
+		A1
+	}
+}

@@ -1,0 +1,18 @@
+namespace SybeDex.BL
+{
+	/// <summary>
+	/// Kind of a menu item or page; ShareMenu shares the app, Share is a page that does.
+	/// </summary>
+	public enum ScreenType
+	{
+		Home,
+		News,
+		Teams,
+		Photos,
+		ShareMenu,
+		Sponsors,
+		More,
+		Feedback,
+		Share
+	}
+}

@@ -1,0 +1,8 @@
+namespace SybeDex.DAL.Data
+{
+	public enum DataResponseType
+	{
+		Succes,
+		Message
+	}
+}

@@ -1,0 +1,7 @@
+// Part of the Android stand-in.
+namespace Android.Graphics
+{
+    internal static class NamespaceMarker
+    {
+    }
+}

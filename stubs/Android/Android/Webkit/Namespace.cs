@@ -1,0 +1,7 @@
+// Part of the Android stand-in.
+namespace Android.Webkit
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
