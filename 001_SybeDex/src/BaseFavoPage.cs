@@ -43,7 +43,7 @@ namespace SybeDex
 
 			inflater.Inflate (Resource.Layout.BaseMatchLayout, this);
 			FeedRefresher = FindViewById <ScrollChildSwipeRefreshLayout>(Resource.Id.base_match_feedrefresher);
-			FeedRefresher.SetColorSchemeColors (Android.Graphics.Color.ParseColor(Utils.Color), AppUtils.GetColor (Resource.Color.swipe), AppUtils.GetColor (Resource.Color.swipe2), AppUtils.GetColor (Resource.Color.swipe3), AppUtils.GetColor (Resource.Color.swipe4));
+			FeedRefresher.SetColorSchemeColors (Android.Graphics.Color.ParseColor(SybeDex.Color), AppUtils.GetColor (Resource.Color.swipe), AppUtils.GetColor (Resource.Color.swipe2), AppUtils.GetColor (Resource.Color.swipe3), AppUtils.GetColor (Resource.Color.swipe4));
 
 			// Turning the spinner on is posted to the UI thread; measuring first lets the
 			// indicator show before the layout pass has run.
@@ -65,7 +65,7 @@ namespace SybeDex
 
 			noDataText = noData.FindViewById <TextView> (Resource.Id.no_data_text);
 			noDataText.SetTextColor(Color.ParseColor("#ffffff"));
-			noDataText.SetTypeface(Utils.Medium, TypefaceStyle.Normal);
+			noDataText.SetTypeface(SybeDex.Medium, TypefaceStyle.Normal);
 
 			ImageView logo = noData.FindViewById<ImageView> (Resource.Id.no_data_logo);
 			if (AppData.Config != null && !string.IsNullOrEmpty (AppData.Config.Logo)) {

@@ -44,8 +44,8 @@ namespace SybeDex
 
 
 			titleText = FindViewById<TextView>(Resource.Id.ContentTitle);
-			titleText.SetTypeface(AppData.Bold, TypefaceStyle.Normal);
-			titleText.SetTextColor(Color.ParseColor(AppConstants.Color));
+			titleText.SetTypeface(SybeDex.Bold, TypefaceStyle.Normal);
+			titleText.SetTextColor(Color.ParseColor(SybeDex.Color));
 			titleText.Text = "teams_afgelastingen".Translate();
 
 			ImageView headerLogo = FindViewById<ImageView>(Resource.Id.headerLogo);
@@ -57,7 +57,7 @@ namespace SybeDex
 			FeedRefresher = FindViewById<ScrollChildSwipeRefreshLayout>(Resource.Id.MyRefresher);
 
 			FeedRefresher.SetColorSchemeColors(
-			Color.ParseColor(AppConstants.Color),
+			Color.ParseColor(SybeDex.Color),
 			AppUtils.GetColor(Resource.Color.xam_dark_blue),
 			AppUtils.GetColor(Resource.Color.xam_purple),
 			AppUtils.GetColor(Resource.Color.xam_orange),
@@ -81,7 +81,7 @@ namespace SybeDex
 			List = FindViewById<com.refractored.components.stickylistheaders.StickyListHeadersListView>(Resource.Id.List);
 			noData = FindViewById<LinearLayout>(Resource.Id.noDataGroup);
 			TextView tx = noData.FindViewById<TextView>(Resource.Id.noDataText);
-			tx.SetTypeface(AppData.Medium, TypefaceStyle.Normal);
+			tx.SetTypeface(SybeDex.Medium, TypefaceStyle.Normal);
 			ImageView img = noData.FindViewById<ImageView>(Resource.Id.noDataCircleRed);
 			img.Background.SetColorFilter(AppUtils.GetColor(Resource.Color.xam_red), PorterDuff.Mode.SrcAtop);
 			ImageView img2 = noData.FindViewById<ImageView>(Resource.Id.noDataCircleWhite);

@@ -67,8 +67,8 @@ namespace SybeDex
 				
 			// Tab order sets the page order: the first tab shows current results, the second
 			// future matches.
-			tabItems.Add(new ClubTabItem { Title = "cluboverzicht_tab_uitslagen".Translate(), Type = MatchState.Current });
-			tabItems.Add(new ClubTabItem { Title = "cluboverzicht_tab_programma".Translate(), Type = MatchState.Future });
+			tabItems.Add(new ClubTabItem { Title = "cluboverzicht_tab_uitslagen".Translate(), Type = MatchState.Result });
+			tabItems.Add(new ClubTabItem { Title = "cluboverzicht_tab_programma".Translate(), Type = MatchState.Schedule });
 
 			pagerAdapter = new ClubPagerAdapter(this, tabItems);
 

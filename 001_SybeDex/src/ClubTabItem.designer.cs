@@ -1,3 +1,5 @@
+using SybeDex.BL;
+
 namespace SybeDex
 {
 	public class ClubTabItem

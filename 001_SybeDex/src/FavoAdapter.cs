@@ -266,13 +266,13 @@ namespace SybeDex
 
 						// Letters: W for a win, G for a tie. Any other result, including values
 						// added later, is shown as V in red.
-						if (result == MatchResult.Win)
+						if (result == MatchResult.Winst)
 						{
 							games [i].Text = "W";
 							games [i].Background.SetColorFilter(AppUtils.GetColor(Resource.Color.green), PorterDuff.Mode.SrcAtop);
 							games [i].Visibility = ViewStates.Visible;
 						}
-						else if (result == MatchResult.Tie)
+						else if (result == MatchResult.Gelijk)
 						{
 							games [i].Text = "G";
 							games [i].Background.SetColorFilter(AppUtils.GetColor(Resource.Color.grey), PorterDuff.Mode.SrcAtop);

@@ -178,7 +178,7 @@ namespace SybeDex
 
             switch (this.filterItems[position].Type)
             {
-                case NewsItemType.News:
+                case NewsItemType.RSS:
 					holder.IconBackground.Background.SetColorFilter (AppUtils.GetColor(Resource.Color.orange), PorterDuff.Mode.SrcAtop);
 					holder.Icon.SetImageDrawable( ResourcesCompat.GetDrawable(view.Resources, Resource.Drawable.News, null));
                     holder.DefaultView.Visibility = ViewStates.Visible;
@@ -202,10 +202,10 @@ namespace SybeDex
 					holder.DefaultView.Visibility = ViewStates.Visible;
                     holder.MediaView.Visibility = ViewStates.Gone;
                     break;
-                case NewsItemType.Photo:
+                case NewsItemType.INSTAGRAM:
                 // Photo and video share the thumbnail layout and differ only in colour and icon.
-                case NewsItemType.Video:
-					if (this.filterItems [position].Type == NewsItemType.Video) {
+                case NewsItemType.YOUTUBE:
+					if (this.filterItems [position].Type == NewsItemType.YOUTUBE) {
 						holder.IconBackground.Background.SetColorFilter (AppUtils.GetColor(Resource.Color.sand), PorterDuff.Mode.SrcAtop);
 						holder.Icon.SetImageDrawable (ResourcesCompat.GetDrawable (view.Resources, Resource.Drawable.Media, null));
 					} else {

@@ -50,7 +50,7 @@ namespace SybeDex
 
             // Set up swipe to refresh feed view
             this.feedRefresher = view.FindViewById<ScrollChildSwipeRefreshLayout>(Resource.Id.FeedFragment_swipeRefresh);
-            feedRefresher.SetColorSchemeColors(Android.Graphics.Color.ParseColor(GlobalClass.Color), AppUtils.GetColor(Resource.Color.red), AppUtils.GetColor(Resource.Color.green), AppUtils.GetColor(Resource.Color.yellow), AppUtils.GetColor(Resource.Color.blue));
+            feedRefresher.SetColorSchemeColors(Android.Graphics.Color.ParseColor(SybeDex.Color), AppUtils.GetColor(Resource.Color.red), AppUtils.GetColor(Resource.Color.green), AppUtils.GetColor(Resource.Color.yellow), AppUtils.GetColor(Resource.Color.blue));
             // Only the refresh handler is attached here. Filtering is done through the spinner,
             // not by reloading the feed.
             feedRefresher.Refresh += HandleRefresh;
@@ -69,7 +69,7 @@ namespace SybeDex
 
             //-- Set background color
             var backView = view.FindViewById<RelativeLayout>(Resource.Id.FeedFragment_cHeader);
-            backView.SetBackgroundColor(Android.Graphics.Color.ParseColor(GlobalClass.Color));
+            backView.SetBackgroundColor(Android.Graphics.Color.ParseColor(SybeDex.Color));
 
             spinner = view.FindViewById<Spinner>(Resource.Id.FeedFragment_spinner);
             spinner.ItemSelected += this.spinnerItemSelected;
@@ -86,7 +86,7 @@ namespace SybeDex
             ImageView noDataTriangle = noData.FindViewById<ImageView>(Resource.Id.NoDataView_triangle);
             noDataTriangle.Background.SetColorFilter(Color.White, PorterDuff.Mode.SrcAtop);
             noDataText.Text = "no_data".Translate().ToUpper();
-            noDataText.SetTypeface(GlobalClass.Medium, TypefaceStyle.Normal);
+            noDataText.SetTypeface(SybeDex.Medium, TypefaceStyle.Normal);
             ImageView noDataImg = noData.FindViewById<ImageView>(Resource.Id.NoDataView_logo);
             if (AppData.Config != null && !string.IsNullOrEmpty(AppData.Config.Logo))
             {
@@ -234,7 +234,7 @@ namespace SybeDex
                 case NewsItemType.TWITTER:
                     this.showFeedDetail(date, type, itm.Tweet.Html);
                     break;
-                case NewsItemType.MATCH:
+                case NewsItemType.Match:
                     this.showMatchDetail(itm.Match);
                     break;
             }

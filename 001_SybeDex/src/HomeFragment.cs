@@ -183,7 +183,7 @@ namespace SybeDex
 				case NewsItemType.RSS:
 					this.showFeedDetail(date, type, tmp.RSSEntry.Html);
 					break;
-				case NewsItemType.Tweet:
+				case NewsItemType.TWITTER:
 					this.showFeedDetail(date, type, tmp.Tweet.Html);
 					break;
 				case NewsItemType.Match:

@@ -92,7 +92,7 @@ namespace SybeDex
 			rightMenuIcon = FindViewById<ImageView> (Resource.Id.RightIcon);
 			leftMenuIcon = FindViewById<ImageView> (Resource.Id.LeftIcon);
 			titleText = FindViewById<TextView> (Resource.Id.TitleText);
-			titleText.SetTypeface (AppConstants.Bold, TypefaceStyle.Normal);
+			titleText.SetTypeface (SybeDex.Bold, TypefaceStyle.Normal);
 			menu = FindViewById<ListView> (Resource.Id.Menu);
 			titleLogo = FindViewById<ImageView> (Resource.Id.TitleLogo);
 
@@ -112,7 +112,7 @@ namespace SybeDex
 
 			// Version
 			TextView versionText = FindViewById<TextView> (Resource.Id.Version);
-			versionText.SetTypeface (AppConstants.Medium, TypefaceStyle.Normal);
+			versionText.SetTypeface (SybeDex.Medium, TypefaceStyle.Normal);
 			versionText.Text = String.Format (Extensions.Translate ("menu_versie"), AppUtils.GetAppVersionName (this));
 
 			InitFavorites (favoLayout);
@@ -152,9 +152,9 @@ namespace SybeDex
 		}
 
 		private void setColors(){
-			leftMenuIcon.SetColorFilter (Color.ParseColor (AppConstants.Color), PorterDuff.Mode.SrcAtop);
-			rightMenuIcon.SetColorFilter (Color.ParseColor (AppConstants.Color), PorterDuff.Mode.SrcAtop);
-			titleText.SetTextColor (Color.ParseColor (AppConstants.Color));
+			leftMenuIcon.SetColorFilter (Color.ParseColor (SybeDex.Color), PorterDuff.Mode.SrcAtop);
+			rightMenuIcon.SetColorFilter (Color.ParseColor (SybeDex.Color), PorterDuff.Mode.SrcAtop);
+			titleText.SetTextColor (Color.ParseColor (SybeDex.Color));
 		}
 
 		/// <summary>
@@ -172,7 +172,7 @@ namespace SybeDex
 
 			// The settings entry is appended after the server items, so item 0 stays the home
 			// item.
-			if (AppConstants.IsUniversal) {
+			if (SybeDex.IsUniversal) {
 				menuItems.Add (new BL.MenuItem {
 					Titel = Extensions.Translate ("menu_instellingen"),
 					Id = AppConstants.SETTINGSID
@@ -628,25 +628,25 @@ namespace SybeDex
 
 			TextView favoTitle = view.FindViewById<TextView>(Resource.Id.FavorietenTitles);
 			favoTitle.Text = Extensions.Translate ("favorieten_title").ToUpper (); 
-			favoTitle.SetTypeface (AppConstants.Bold, TypefaceStyle.Normal);
+			favoTitle.SetTypeface (SybeDex.Bold, TypefaceStyle.Normal);
 			favoPager = view.FindViewById<ViewPager> (Resource.Id.FavorietenPager);
 
 			favoIndicator = view.FindViewById<PagerSlidingTabStrip> (Resource.Id.FavorietenTabs);
 			favoIndicator.SetBackgroundColor (Color.ParseColor ("#000000"));
 			favoIndicator.TabTextSize = AppUtils.DpToPx (10);
-			favoIndicator.IndicatorColor = Color.ParseColor(AppConstants.Color);
+			favoIndicator.IndicatorColor = Color.ParseColor(SybeDex.Color);
 			favoIndicator.ShouldExpand = true;
-			favoIndicator.SetTypeface (AppConstants.Bold, TypefaceStyle.Normal);
+			favoIndicator.SetTypeface (SybeDex.Bold, TypefaceStyle.Normal);
 
 			favoMenu = view.FindViewById<LinearLayout> (Resource.Id.FavorietenMenu);
 			addFavoList = view.FindViewById<ListView> (Resource.Id.FavorietenMenuList);
 			addFavoLoader = view.FindViewById<Lsjwzh.Widget.MaterialLoadingProgressBar.CircleProgressBar> (Resource.Id.FavoTeamsLoader);
-			addFavoLoader.SetColorSchemeColors (Color.ParseColor (AppConstants.Color), AppUtils.GetColor (Resource.Color.light_blue_first), AppUtils.GetColor (Resource.Color.orange_first), AppUtils.GetColor (Resource.Color.red_first), AppUtils.GetColor (Resource.Color.dark_green_first));
+			addFavoLoader.SetColorSchemeColors (Color.ParseColor (SybeDex.Color), AppUtils.GetColor (Resource.Color.light_blue_first), AppUtils.GetColor (Resource.Color.orange_first), AppUtils.GetColor (Resource.Color.red_first), AppUtils.GetColor (Resource.Color.dark_green_first));
 			addFavoLoader.Visibility = ViewStates.Visible;
 
 			addFavoTitle = view.FindViewById<TextView> (Resource.Id.FavorietenMenuTitles);
 			addFavoTitle.Text = Extensions.Translate ("favorieten_select").ToUpper ();
-			addFavoTitle.SetTypeface (AppConstants.Bold, TypefaceStyle.Normal);
+			addFavoTitle.SetTypeface (SybeDex.Bold, TypefaceStyle.Normal);
 			addMenuButton = view.FindViewById<RelativeLayout> (Resource.Id.AddButton);
 			addMenuIcon = view.FindViewById<ImageView>(Resource.Id.AddIcon);
 			// The handler was already attached above. Removing it first leaves exactly one

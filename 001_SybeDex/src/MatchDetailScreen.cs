@@ -92,7 +92,7 @@ namespace SybeDex
             compId = Intent.GetStringExtra("compId");
 
             titleText = FindViewById<TextView> (Resource.Id.match_titel);
-            titleText.SetTypeface (AppUtils.Bold, TypefaceStyle.Normal);
+            titleText.SetTypeface (SybeDex.Bold, TypefaceStyle.Normal);
             titleText.SetTextColor (Color.ParseColor(SybeDex.Color));
 
 			titleText.Text = "match_titel".Translate();  
@@ -114,7 +114,7 @@ namespace SybeDex
             indicator.TabTextSize = AppUtils.DpToPx(10);
             indicator.IndicatorColor = (Int32)Color.ParseColor (SybeDex.Color);
             indicator.ShouldExpand = true;
-            indicator.SetTypeface (AppUtils.Bold, TypefaceStyle.Normal);	
+            indicator.SetTypeface (SybeDex.Bold, TypefaceStyle.Normal);	
 
             matchLoader = FindViewById<CircleProgressBar> (Resource.Id.match_loader);
             matchLoader.SetColorSchemeColors(Color.ParseColor(SybeDex.Color), AppUtils.GetColor(Resource.Color.red), AppUtils.GetColor(Resource.Color.orange), AppUtils.GetColor(Resource.Color.yellow), AppUtils.GetColor(Resource.Color.green));

@@ -52,9 +52,9 @@ namespace SybeDex
 			}
 
 			itemHolder.Title.Text = items [position].Title.ToUpper ();
-			itemHolder.Title.SetTypeface (Utils.Medium, TypefaceStyle.Normal);
+			itemHolder.Title.SetTypeface (SybeDex.Medium, TypefaceStyle.Normal);
 			itemHolder.SubTitle.Text = items [position].Subtitle.ToUpper ();
-			itemHolder.SubTitle.SetTypeface (Utils.Medium, TypefaceStyle.Normal);
+			itemHolder.SubTitle.SetTypeface (SybeDex.Medium, TypefaceStyle.Normal);
 
 			// Odd rows are fully transparent, even rows get a faint dark tint (alpha 0x05).
 			if (position % 2 == 1) {

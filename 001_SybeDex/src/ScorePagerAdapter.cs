@@ -14,8 +14,8 @@ namespace SybeDex
     using Android.Views.Animations;
     using Android.Widget;
 
-    using SybeDex.BL;
-    using SybeDex.DAL.Data.MatchStatistics;
+    using global::SybeDex.BL;
+    using static global::SybeDex.DAL.Data.MatchStatistics;
 
     using Square.Picasso;
 
@@ -262,7 +262,7 @@ namespace SybeDex
             }
 
             // For unplayed matches the time is hidden and only the date shows.
-            if (item.Match != null && item.Match.State == MatchState.Unplayed)
+            if (item.Match != null && item.Match.State == MatchState.Schedule)
             {
                 time.Visibility = ViewStates.Gone;
             }
@@ -315,15 +315,15 @@ namespace SybeDex
                     for (int i = 0; i < stats.Results.Count; i++)
                     {
                         MatchResult mr = stats.Results[i];
-                        // Each outcome sets its own letter and colour: Lost gives "W" in red, Draw
-                        // gives "G" in orange, and any other result gives "V" in green.
-                        if (mr == MatchResult.Lost)
+                        // Each outcome sets its own letter and colour: Verloren gives "V" in red,
+                        // Gelijk gives "G" in orange, and any other result gives "W" in green.
+                        if (mr == MatchResult.Verloren)
                         {
-                            games[i].Text = "W";
+                            games[i].Text = "V";
                             games[i].Background.SetColorFilter(AppUtils.GetColor(Resource.Color.calrezo_red), PorterDuff.Mode.SrcAtop);
                             games[i].Visibility = ViewStates.Visible;
                         }
-                        else if (mr == MatchResult.Draw)
+                        else if (mr == MatchResult.Gelijk)
                         {
                             games[i].Text = "G";
                             games[i].Background.SetColorFilter(AppUtils.GetColor(Resource.Color.calrezo_orange), PorterDuff.Mode.SrcAtop);
@@ -331,7 +331,7 @@ namespace SybeDex
                         }
                         else
                         {
-                            games[i].Text = "V";
+                            games[i].Text = "W";
                             games[i].Background.SetColorFilter(AppUtils.GetColor(Resource.Color.calrezo_green), PorterDuff.Mode.SrcAtop);
                             games[i].Visibility = ViewStates.Visible;
                         }

@@ -196,16 +196,12 @@ namespace SybeDex
                 {
                     System.Console.WriteLine("### HOST REACHABLE ###");
 
-                    // With no club code, nothing is started here, so updateFinished never runs.
-                    if (!string.IsNullOrEmpty(SybeDex.ClubCode))
-                    {
-                        // Removing the handler before adding it keeps retries from attaching it
-                        // twice.
-                        UpdateManager.UpdateFinished -= updateFinished;
-                        UpdateManager.UpdateFinished += updateFinished;
-                        await UpdateManager.Update(SybeDex.ClubCode, false);
-                    }
-                    
+                    // Without a club code the update brings the tables that need no club, and
+                    // updateFinished then opens the club list. Removing the handler before adding
+                    // it keeps retries from attaching it twice.
+                    UpdateManager.UpdateFinished -= updateFinished;
+                    UpdateManager.UpdateFinished += updateFinished;
+                    await UpdateManager.Update(SybeDex.ClubCode, false);
                 }
                 else
                 {
@@ -297,9 +293,9 @@ namespace SybeDex
                                         logoView.Visibility = ViewStates.Visible;
                                         splashView.Visibility = ViewStates.Gone;
 
-                                        if (AppData.Config != null && !string.IsNullOrEmpty(AppData.Config.LogoUrl))
+                                        if (AppData.Config != null && !string.IsNullOrEmpty(AppData.Config.Logo))
                                         {
-                                            Picasso.With(this).Load(AppData.Config.LogoUrl).Fit().CenterInside().Into(logo);
+                                            Picasso.With(this).Load(AppData.Config.Logo).Fit().CenterInside().Into(logo);
                                         }
                                     }
                                     else
@@ -474,7 +470,9 @@ namespace SybeDex
             }
             else if (requestCode == 1 && resultCode == Result.Ok)
             {
-                loadUi();
+                // The club list saved the chosen club; the start goes on with it, its tables first.
+                SybeDex.ClubCode = AppUtils.LoadSetting(AppConstants.CLUBCODE, string.Empty);
+                load();
             }
         }
 

@@ -33,7 +33,7 @@ namespace SybeDex
 					int jump = 0;
 					if(args.Items != null) {
 						foreach(MatchItem matchItem in args.Items) {
-							if(matchItem.MatchBase.State != MatchState.Scheduled) 
+							if(matchItem.MatchBase.State != MatchState.Schedule) 
 								jump++;
 						}
 					}

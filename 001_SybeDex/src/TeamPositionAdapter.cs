@@ -8,7 +8,6 @@ using Android.Views;
 using Android.Widget;
 using com.refractored.components.stickylistheaders;
 using SybeDex.BL;
-using SybeDex.Core.Droid;
 using Square.Picasso;
 using String = System.String;
 

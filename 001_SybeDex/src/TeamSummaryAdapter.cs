@@ -6,7 +6,7 @@ using Android.Support.V4.App;
 using Android.Views;
 using Android.Widget;
 using com.refractored.components.stickylistheaders;
-using SybeDex.Core.Droid;
+using SybeDex.BL;
 using Square.Picasso;
 using String = System.String;
 
@@ -235,7 +235,7 @@ namespace SybeDex
             var hideLeftRightHolders = false;
 
             //Get the state of the match
-            if (item.MatchBase.State == MatchState.Finished && string.IsNullOrEmpty(item.MatchBase.Exception))
+            if (item.MatchBase.State == MatchState.Result && string.IsNullOrEmpty(item.MatchBase.Exception))
             {
                 if (item.MatchBase.StateText.Contains("-"))
                 {
@@ -315,16 +315,16 @@ namespace SybeDex
                 {
                     for (int i = 0; i < item.Stats.Results.Count; i++)
                     {
-                        Shared.Core.BusinessLogic.MatchResult result = item.Stats.Results[i];
+                        MatchResult result = item.Stats.Results[i];
                         // Won shows "W" in green, Tie "G" in orange, and every other result "V" in
                         // red.
-                        if (result == Shared.Core.BusinessLogic.MatchResult.Won)
+                        if (result == MatchResult.Winst)
                         {
                             viewHolder.Games[i].Text = "W";
                             viewHolder.Games[i].Background.SetColorFilter(AppUtils.GetColor(Resource.Color.Green), PorterDuff.Mode.SrcAtop);
                             viewHolder.Games[i].Visibility = ViewStates.Visible;
                         }
-                        else if (result == Shared.Core.BusinessLogic.MatchResult.Tie)
+                        else if (result == MatchResult.Gelijk)
                         {
                             viewHolder.Games[i].Text = "G";
                             viewHolder.Games[i].Background.SetColorFilter(AppUtils.GetColor(Resource.Color.Orange), PorterDuff.Mode.SrcAtop);

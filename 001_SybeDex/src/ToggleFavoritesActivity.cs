@@ -43,7 +43,7 @@ namespace SybeDex
 		{
 			rightMenuButton = view.FindViewById<RelativeLayout>(Resource.Id.rightMenuButton);
 			rightMenuIcon = view.FindViewById<ImageView>(Resource.Id.rightMenuIcon);
-			rightMenuIcon.SetColorFilter(Color.ParseColor(AppConstants.Color), PorterDuff.Mode.SrcAtop);
+			rightMenuIcon.SetColorFilter(Color.ParseColor(SybeDex.Color), PorterDuff.Mode.SrcAtop);
 
 			mainLayout = view.FindViewById<RelativeLayout>(Resource.Id.MainLayout);
 			rightMenu = view.FindViewById<RelativeLayout>(Resource.Id.rightMenu);

@@ -31,9 +31,9 @@ namespace SybeDex
             string title = Intent.GetStringExtra("title");
 
             ImageView clublogo = FindViewById<ImageView>(Resource.Id.header_image);
-            if (SybeDex.DAL.AppData.Config != null && !String.IsNullOrEmpty(SybeDex.DAL.AppData.Config.Logo))
+            if (DAL.AppData.Config != null && !String.IsNullOrEmpty(DAL.AppData.Config.Logo))
             {
-                Square.Picasso.Picasso.With(this).Load(SybeDex.DAL.AppData.Config.Logo).Into(clublogo);
+                Square.Picasso.Picasso.With(this).Load(DAL.AppData.Config.Logo).Into(clublogo);
             }
 
             TextView titleTextview = FindViewById<TextView>(Resource.Id.header_title);
