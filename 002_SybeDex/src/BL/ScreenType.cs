@@ -5,7 +5,7 @@ namespace SybeDex.BL
 	/// </summary>
 	public enum ScreenType
 	{
-		Home,
+		Home = 1,
 		News,
 		Teams,
 		Photos,

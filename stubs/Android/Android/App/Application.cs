@@ -15,5 +15,9 @@ namespace Android.App
         }
 
         public static Android.Content.Context Context => _context ?? (_context = new Android.Content.Context());
+
+        public virtual void OnCreate()
+        {
+        }
     }
 }

@@ -1,4 +1,4 @@
-// Part of the Android stand-in.
+// Part of the Android stand-in: the peer-constructor argument and the enum-parameter marker of Xamarin.
 namespace Android.Runtime
 {
     public enum JniHandleOwnership
@@ -6,5 +6,10 @@ namespace Android.Runtime
         DoNotTransfer,
         TransferLocalRef,
         TransferGlobalRef
+    }
+
+    [System.AttributeUsage(System.AttributeTargets.Parameter | System.AttributeTargets.ReturnValue)]
+    public sealed class GeneratedEnumAttribute : System.Attribute
+    {
     }
 }
