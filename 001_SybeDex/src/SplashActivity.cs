@@ -75,11 +75,13 @@ namespace SybeDex
             banners.Add(banner2);
             banners.Add(banner3);
 
-            // A saved club code wins. Otherwise a package id other than the universal one supplies
-            // the code. With neither, the app runs as universal and the code is left as it was.
+            // A saved club code wins; the build stays universal when its package id is the
+            // universal one. Otherwise a package id other than the universal one supplies the
+            // code. With neither, the app runs as universal and the code is left as it was.
             if (!string.IsNullOrEmpty(AppUtils.LoadSetting(AppConstants.CLUBCODE, string.Empty)))
             {
                 SybeDex.ClubCode = AppUtils.LoadSetting(AppConstants.CLUBCODE, string.Empty);
+                SybeDex.IsUniversal = AppUtils.AppIdentifier() == "nl.freed.sybedex2";
             }else if (AppUtils.AppIdentifier() != "nl.freed.sybedex2")
             {
                 // The last segment of the package id becomes the club code, with underscores
