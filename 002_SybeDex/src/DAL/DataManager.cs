@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using SybeDex.BL;
+using SybeDex.BL.Managers;
 using SybeDex.DL;
 
 namespace SybeDex.DAL
@@ -99,7 +100,7 @@ namespace SybeDex.DAL
 		}
 
 		/// <summary>
-		/// Forgets the previous club's menu, pages, sponsors and favourite teams.
+		/// Forgets the previous club's menu, pages, sponsors and favourite teams; the next update brings the tables again.
 		/// </summary>
 		public static void ResetClub()
 		{
@@ -107,6 +108,7 @@ namespace SybeDex.DAL
 			Database.ClearTable<Pagina>();
 			Database.ClearTable<Sponsor>();
 			Database.ClearTable<Favoriet>();
+			UpdateManager.Reset();
 			ClearMemoryCache();
 		}
 

@@ -73,6 +73,17 @@ namespace SybeDex.BL.Managers
 			}
 		}
 
+		/// <summary>
+		/// Makes every table due again, for when the local copies were cleared.
+		/// </summary>
+		public static void Reset()
+		{
+			lock (UpdateLock)
+			{
+				LastUpdates.Clear();
+			}
+		}
+
 		public static bool GetUpdateYesNo<T>() where T : IBusinessEntity, new()
 		{
 			lock (UpdateLock)

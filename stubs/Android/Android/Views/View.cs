@@ -255,7 +255,7 @@ namespace Android.Views
             }
         }
 
-        /// <summary>What the screen shows of this view besides its class and id.</summary>
+        /// <summary>What the screen shows of this view besides its class and id: its shift, transparency and an opaque background colour.</summary>
         internal virtual string Describe()
         {
             var parts = new List<string>();
@@ -263,6 +263,8 @@ namespace Android.Views
                 parts.Add("moved x" + (TranslationX > 0 ? "+" : "") + TranslationX.ToString(System.Globalization.CultureInfo.InvariantCulture));
             if (Alpha < 1)
                 parts.Add("alpha " + Alpha);
+            if (Background is ColorDrawable colour && ((int)colour.Color >> 24 & 0xff) == 0xff)
+                parts.Add("background " + colour.Color);
             return string.Join(" ", parts);
         }
 
