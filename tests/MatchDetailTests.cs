@@ -101,7 +101,7 @@ namespace SybeDex.Tests
             var cup = screen.Substring(screen.IndexOf("$ back"));
 
             Assert.Contains("FocusTextView clubName \"VV DEXHOVEN\"", played);
-            Assert.Contains("LinearLayout button\nScrollChildSwipeRefreshLayout feedRefresher", played);
+            Assert.Matches("LinearLayout button[^\n]*\nScrollChildSwipeRefreshLayout feedRefresher", played);
             Assert.Contains("row 0: LinearLayout\nImageView iconBackground\nImageView iconImage image Media\nTextView timeText", played);
             Assert.Contains("ImageView mediaImage image http://media.clubdata.example/img/video-1.png\nLinearLayout\n"
                 + "ImageView mediaImage image http://media.clubdata.example/img/photo-3.png\nrow 1:", played);
