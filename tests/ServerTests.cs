@@ -310,7 +310,7 @@ namespace SybeDex.Tests
             Assert.Contains(menu.SelectMany(m => m.Paginas), p => p.Type == ScreenType.Share);
             Assert.Contains("voorwaarden", DataManager.GetPagina("gebruikersvoorwaarden").Html);
             Assert.Equal("Foto's", "nieuws_filter_instagram".Translate());
-            Assert.Equal("Home", "HomeFragment".Analytics());
+            Assert.Equal("Home", "sybedex.HomeFragment".Analytics());
         }
     }
 }
