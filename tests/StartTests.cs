@@ -18,7 +18,7 @@ namespace SybeDex.Tests
         public void FirstStartAsksPermissionClubAndTermsThenTheSecondGoesStraightToTheMainScreen()
         {
             var data = TestDevice.NewDataFolder();
-            var first = TestDevice.Run(_server, data, "wait", "grant", "wait", "item club_select_list 3", "wait", "tap layout1", "tap button1", "wait", "tap LeftButton", "screen");
+            var first = TestDevice.Run(_server, data, "wait", "grant", "wait", "wait", "item club_select_list 3", "wait", "wait", "tap layout1", "tap button1", "wait", "tap LeftButton", "screen");
 
             Assert.Contains("» permission request", first);
             Assert.Contains("» activity started: ClubSelectScreen", first);

@@ -9,6 +9,12 @@ namespace SybeDex.Tests
     /// </summary>
     public static class TestDevice
     {
+        /// <summary>
+        /// What the app wrote to its console in this thread's last run.
+        /// </summary>
+        [ThreadStatic]
+        public static string LastLog;
+
         public static string NewDataFolder()
         {
             var folder = Path.Combine(Path.GetTempPath(), "sybedex-device-" + Path.GetRandomFileName());
@@ -38,6 +44,7 @@ namespace SybeDex.Tests
                     process.Kill();
                     throw new TimeoutException("the device did not end:\n" + output.Result);
                 }
+                LastLog = log.Result;
                 return output.Result;
             }
         }

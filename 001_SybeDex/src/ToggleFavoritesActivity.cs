@@ -126,7 +126,7 @@ namespace SybeDex
 								showRightMenu(false);
 							}
 						}
-						else if (dif > rightMenuWidth - maxX)
+						else if (dif < -rightMenuWidth + maxX)
 						{
 							showRightMenu(true);
 						}

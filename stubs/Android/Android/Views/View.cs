@@ -263,6 +263,8 @@ namespace Android.Views
                 parts.Add("moved x" + (TranslationX > 0 ? "+" : "") + TranslationX.ToString(System.Globalization.CultureInfo.InvariantCulture));
             if (Alpha < 1)
                 parts.Add("alpha " + Alpha);
+            if (Animation is Android.Views.Animations.RotateAnimation rotate && rotate.FillAfter && rotate.ToDegrees != 0)
+                parts.Add("rotated " + rotate.ToDegrees.ToString(System.Globalization.CultureInfo.InvariantCulture));
             return string.Join(" ", parts);
         }
 
