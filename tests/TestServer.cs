@@ -85,7 +85,7 @@ namespace SybeDex.Tests
             get { lock (_requests) return _requests.ToArray(); }
         }
 
-        static string RepositoryRoot()
+        public static string RepositoryRoot()
         {
             for (var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); dir != null; dir = dir.Parent)
             {

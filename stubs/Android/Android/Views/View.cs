@@ -265,6 +265,8 @@ namespace Android.Views
                 parts.Add("alpha " + Alpha);
             if (Background is ColorDrawable colour && ((int)colour.Color >> 24 & 0xff) == 0xff)
                 parts.Add("background " + colour.Color);
+            if (Animation is Android.Views.Animations.RotateAnimation rotate && rotate.FillAfter && rotate.ToDegrees != 0)
+                parts.Add("rotated " + rotate.ToDegrees.ToString(System.Globalization.CultureInfo.InvariantCulture));
             return string.Join(" ", parts);
         }
 
