@@ -36,6 +36,7 @@ namespace SybeDex
 		{
 			base.OnCreate(savedInstanceState);
 			SetContentView(Resource.Layout.DetailContent);
+			ParentActivity = this;
 
 
 			RelativeLayout layout = FindViewById<RelativeLayout>(Resource.Id.MainContent);
@@ -120,8 +121,8 @@ namespace SybeDex
 				intent.PutExtra("matchId", match.MatchId);
 				intent.PutExtra("clubTeamId", match.ClubTeamId);
 				intent.PutExtra("compId", match.CompId);
-				// The detail screen is started from ParentActivity, not this screen. When
-				// ParentActivity is null or finishing, a tap does nothing.
+				// The detail screen is started from ParentActivity, this screen (set in OnCreate).
+				// When it is finishing, a tap does nothing.
 				if (ParentActivity != null && !ParentActivity.IsFinishing)
 				{
 					ParentActivity.StartActivity(intent);

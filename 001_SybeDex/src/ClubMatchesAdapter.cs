@@ -65,12 +65,11 @@ namespace SybeDex
 		}
 
 		/// <summary>
-		/// Items with the same Date share a header, so the full value, time included, decides
-		/// grouping.
+		/// Items on the same day share a header, whatever their time.
 		/// </summary>
 		public long GetHeaderId (int position)
 		{
-			return items[position].Date.Ticks;
+			return items[position].Date.Date.Ticks;
 		}
 
 		/// <summary>
