@@ -20,14 +20,19 @@ namespace SybeDex.Tests
         public string UploadFolder { get; }
         public string DataFolder { get; }
 
-        public TestServer()
+        public TestServer() : this(null)
+        {
+        }
+
+        /// <summary>A server with other data (a copy of stubs/Server/data that a test changed).</summary>
+        internal TestServer(string dataFolder)
         {
             string root = RepositoryRoot(), project = Path.Combine(root, "stubs", "Server");
             string exe = Program("Server");
             string work = Path.Combine(Path.GetTempPath(), "sybedex-server-" + Path.GetRandomFileName());
             CertificateFile = Path.Combine(work, "certificate.pem");
             UploadFolder = Path.Combine(work, "uploads");
-            DataFolder = Path.Combine(project, "data");
+            DataFolder = dataFolder ?? Path.Combine(project, "data");
             Directory.CreateDirectory(UploadFolder);
 
             var start = new ProcessStartInfo("mono", string.Format("\"{0}\" --port 0 --data \"{1}\" --cert \"{2}\" --uploads \"{3}\"",
@@ -57,7 +62,7 @@ namespace SybeDex.Tests
             WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", Port);
         }
 
-        static string RepositoryRoot()
+        internal static string RepositoryRoot()
         {
             for (var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); dir != null; dir = dir.Parent)
             {

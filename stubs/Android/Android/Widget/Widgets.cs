@@ -122,7 +122,7 @@ namespace Android.Widget
 
         public void SetColorFilter(Color color, PorterDuff.Mode mode) => Tint = color;
 
-        internal override string Describe() => TextView.Join(ImageSource != null ? "image " + ImageSource : null, base.Describe());
+        internal override string Describe() => TextView.Join(ImageSource != null ? "image " + ImageSource : null, Tint != null ? "tinted " + Tint : null, base.Describe());
     }
 
     public class ImageButton : ImageView
