@@ -141,9 +141,9 @@ namespace SybeDex.Tests
             {
                 Assert.Equal(results.Count(m => m.ThuisTeamId == row.TeamId || m.UitTeamId == row.TeamId), row.Gespeeld);
                 Assert.Equal(row.Gewonnen + row.Gelijk + row.Verloren, row.Gespeeld);
-                Assert.Equal(3 * row.Gewonnen + row.Gelijk - row.PuntenMindering, row.Punten);
+                Assert.Equal(3 * row.Gewonnen + row.Gelijk + row.PuntenMindering, row.Punten);
             }
-            Assert.Contains(ranking, r => r.PuntenMindering > 0);
+            Assert.Contains(ranking, r => r.PuntenMindering < 0);
             Assert.All(ranking.Where(r => r.Periode != "Stand"), r => Assert.Equal(0, r.PuntenMindering));
         }
 

@@ -212,7 +212,7 @@ public static class ClubData
                 ["TeamId"] = t.Name, ["Periode"] = period, ["Naam"] = t.Value["Naam"], ["Logo"] = t.Value["Logo"],
                 ["Gespeeld"] = won + drawn + lost, ["Gewonnen"] = won, ["Gelijk"] = drawn, ["Verloren"] = lost,
                 ["Punten"] = 3 * won + drawn - deduction, ["DoelpuntenVoor"] = goalsFor, ["DoelpuntenTegen"] = goalsAgainst,
-                ["PuntenMindering"] = deduction
+                ["PuntenMindering"] = -deduction
             };
         }).OrderByDescending(r => (int)r["Punten"]).ThenByDescending(r => (int)r["DoelpuntenVoor"] - (int)r["DoelpuntenTegen"])
           .ThenByDescending(r => (int)r["DoelpuntenVoor"]).ThenBy(r => (string)r["Naam"]).ToList();
