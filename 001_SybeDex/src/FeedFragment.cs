@@ -217,10 +217,9 @@ namespace SybeDex
 
         private void onFeedItemClick(object sender, AdapterView.ItemClickEventArgs e){
 
-            // items always matches the adapter that was last set, because both are assigned
-            // together when data arrives. A tap is looked up in the full list, so its position is
-            // taken from the whole list and not from the filtered adapter view.
-            var itm = items[e.Position];
+            // The position is that of the adapter's filtered list, so the item is taken from the
+            // adapter.
+            var itm = adapter[e.Position];
             var date = itm.Date.ToString("dd MMM").ToUpper();
             var type = itm.Type.ToString();
 

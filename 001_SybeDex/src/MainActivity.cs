@@ -212,8 +212,8 @@ namespace SybeDex
 			if (menuItems [e.Position].Id == AppConstants.SETTINGSID) {
 				loadClubScreen ();
 			} else {
-				setFragment (e.Position);
 				menuAdapter.Select (e.Position, true);
+				setFragment (e.Position);
 			}
 		}
 			
@@ -425,9 +425,9 @@ namespace SybeDex
 		}
 
 		private void switchFragment(ScreenType type, Fragment fragment, Bundle bundle = null, bool addToStack = false){
-			// A screen of the same type as the current one is not replaced, so choosing another
-			// item of the same ScreenType keeps the fragment already shown.
-			if (type != currentType) {
+			// A screen of the same type as the current one is not replaced, except for More, whose
+			// items each show their own pages.
+			if (type != currentType || type == ScreenType.More) {
 				Console.WriteLine ("TYPE :" + fragment.GetType ());
 				FragmentTransaction ft = FragmentManager.BeginTransaction ();
 

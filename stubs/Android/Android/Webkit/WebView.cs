@@ -96,6 +96,27 @@ namespace Android.Webkit
             });
         }
 
+        /// <summary>A tap on the page follows its first link: the client may take it over, else the page loads it.</summary>
+        internal override bool HandleTap(View fromChild)
+        {
+            var link = Regex.Match(Html ?? "", "<a[^>]*\\shref=['\"]([^'\"]*)", RegexOptions.IgnoreCase);
+            if (!link.Success)
+                return base.HandleTap(fromChild);
+            var url = System.Net.WebUtility.HtmlDecode(link.Groups[1].Value);
+            if (_client == null || !_client.ShouldOverrideUrlLoading(this, new ResourceRequest { Url = Android.Net.Uri.Parse(url) }))
+            {
+                Url = url;
+                Html = null;
+                Load(url);
+            }
+            return true;
+        }
+
+        private class ResourceRequest : Java.Lang.Object, IWebResourceRequest
+        {
+            public Android.Net.Uri Url { get; set; }
+        }
+
         /// <summary>The page's text without its markup, shortened.</summary>
         internal override string Describe()
         {

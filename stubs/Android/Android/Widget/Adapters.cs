@@ -109,6 +109,9 @@ namespace Android.Widget
                 if (_adapter is BaseAdapter old)
                     old.Changed -= RequestLayout;
                 _adapter = value;
+                // A new adapter makes its own rows: none of the old one's are handed to it.
+                RemoveAllViews();
+                Rows.Clear();
                 if (_adapter is BaseAdapter now)
                     now.Changed += RequestLayout;
                 AdapterChanged();
