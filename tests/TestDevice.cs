@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Text;
+using System.Threading;
 
 namespace SybeDex.Tests
 {
@@ -18,6 +20,7 @@ namespace SybeDex.Tests
 
         /// <summary>
         /// Starts the app with its data folder, gives it the commands and returns what the device printed.
+        /// "until TEXT" is no command: it holds the next ones back until the device has printed TEXT (at most a minute).
         /// </summary>
         public static string RunPackage(TestServer server, string dataFolder, string package, params string[] commands)
         {
@@ -29,17 +32,39 @@ namespace SybeDex.Tests
             start.EnvironmentVariables["http_proxy"] = "http://127.0.0.1:" + server.Port;
             using (var process = Process.Start(start))
             {
-                var output = process.StandardOutput.ReadToEndAsync();
+                var output = new StringBuilder();
+                process.OutputDataReceived += (sender, e) => { lock (output) output.Append(e.Data).Append(e.Data == null ? "" : "\n"); };
+                process.BeginOutputReadLine();
                 var log = process.StandardError.ReadToEndAsync();
-                process.StandardInput.Write(string.Join("\n", commands) + "\nquit\n");
+                foreach (var command in commands)
+                {
+                    if (command.StartsWith("until "))
+                        WaitFor(output, command.Substring(6));
+                    else
+                        process.StandardInput.WriteLine(command);
+                }
+                process.StandardInput.WriteLine("quit");
                 process.StandardInput.Close();
                 if (!process.WaitForExit(180000))
                 {
                     process.Kill();
-                    throw new TimeoutException("the device did not end:\n" + output.Result);
+                    throw new TimeoutException("the device did not end:\n" + Printed(output));
                 }
-                return output.Result;
+                process.WaitForExit();
+                return Printed(output);
             }
+        }
+
+        static string Printed(StringBuilder output)
+        {
+            lock (output)
+                return output.ToString();
+        }
+
+        static void WaitFor(StringBuilder output, string text)
+        {
+            for (var waited = 0; waited < 60000 && !Printed(output).Contains(text); waited += 50)
+                Thread.Sleep(50);
         }
 
         public static string Run(TestServer server, string dataFolder, params string[] commands)

@@ -20,14 +20,28 @@ namespace SybeDex.Tests
         public string UploadFolder { get; }
         public string DataFolder { get; }
 
-        public TestServer()
+        public TestServer() : this(null)
+        {
+            Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + Port);
+            WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", Port);
+        }
+
+        /// <summary>
+        /// Another server, on a data folder of the test's own, for device runs only: this process's proxy stays as it is.
+        /// </summary>
+        public static TestServer WithData(string dataFolder)
+        {
+            return new TestServer(dataFolder);
+        }
+
+        TestServer(string dataFolder)
         {
             string root = RepositoryRoot(), project = Path.Combine(root, "stubs", "Server");
             string exe = Program("Server");
             string work = Path.Combine(Path.GetTempPath(), "sybedex-server-" + Path.GetRandomFileName());
             CertificateFile = Path.Combine(work, "certificate.pem");
             UploadFolder = Path.Combine(work, "uploads");
-            DataFolder = Path.Combine(project, "data");
+            DataFolder = dataFolder ?? Path.Combine(project, "data");
             Directory.CreateDirectory(UploadFolder);
 
             var start = new ProcessStartInfo("mono", string.Format("\"{0}\" --port 0 --data \"{1}\" --cert \"{2}\" --uploads \"{3}\"",
@@ -52,9 +66,6 @@ namespace SybeDex.Tests
             if (!ready.Wait(TimeSpan.FromSeconds(60)))
                 throw new Exception("the server did not start");
             Port = port;
-
-            Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + Port);
-            WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", Port);
         }
 
         static string RepositoryRoot()
