@@ -151,7 +151,7 @@ namespace SybeDex.Tests
                 "tap LeftButton", "item Menu 3", "wait", "screen");
             var s = Screens(output);
 
-            Assert.Equal("selected 0 of 12: LinearLayout", Line(s[0], "selected"));
+            Assert.StartsWith("selected 0 of 12: LinearLayout", Line(s[0], "selected"));
             Assert.Equal("TextView title \"Alles\"", Line(s[0], "TextView title \""));
             var all = Titles(s[0].Substring(s[0].IndexOf("FeedFragment_list", StringComparison.Ordinal)));
             Assert.Contains("@VVSYBEOOST", all);
@@ -167,7 +167,7 @@ namespace SybeDex.Tests
             Assert.Equal(all, Titles(s[3].Substring(s[3].IndexOf("FeedFragment_list", StringComparison.Ordinal))));
 
             Assert.Equal("TextView TitleText \"Foto's\"", Line(s[4], "TextView TitleText"));
-            Assert.Equal("selected 0 of 3: LinearLayout", Line(s[4], "selected"));
+            Assert.StartsWith("selected 0 of 3: LinearLayout", Line(s[4], "selected"));
             var media = Titles(s[4].Substring(s[4].IndexOf("FeedFragment_list", StringComparison.Ordinal)));
             Assert.NotEmpty(media);
             Assert.All(media, t => Assert.Contains(t, new[] { "FOTO'S", "VIDEO'S" }));

@@ -37,46 +37,23 @@ namespace SybeDex.Tests
 
         /// <summary>
         /// Starts the app with its data folder, gives it the commands and returns what the device printed.
-        /// "until TEXT" is no command: it holds the next ones back until the device has printed TEXT (at most a minute).
+        /// "until TEXT" is no command: it holds the next ones back until the device has printed TEXT.
         /// </summary>
         public static string RunPackage(TestServer server, string dataFolder, string package, params string[] commands)
         {
-            using (var process = StartDevice(server.Port, server.CertificateFile, dataFolder, package))
+            using (var device = Start(server, dataFolder, package))
             {
-                var output = new StringBuilder();
-                process.OutputDataReceived += (sender, e) => { lock (output) output.Append(e.Data).Append(e.Data == null ? "" : "\n"); };
-                process.BeginOutputReadLine();
-                var log = process.StandardError.ReadToEndAsync();
                 foreach (var command in commands)
                 {
                     if (command.StartsWith("until "))
-                        WaitFor(output, command.Substring(6));
+                        device.Await(command.Substring(6), 60);
                     else
-                        process.StandardInput.WriteLine(command);
+                        device.Send(command);
                 }
-                process.StandardInput.WriteLine("quit");
-                process.StandardInput.Close();
-                if (!process.WaitForExit(180000))
-                {
-                    process.Kill();
-                    throw new TimeoutException("the device did not end:\n" + Printed(output));
-                }
-                process.WaitForExit();
-                LastLog = log.Result;
-                return Printed(output);
+                device.End();
+                LastLog = device.Log;
+                return device.Output;
             }
-        }
-
-        static string Printed(StringBuilder output)
-        {
-            lock (output)
-                return output.ToString();
-        }
-
-        static void WaitFor(StringBuilder output, string text)
-        {
-            for (var waited = 0; waited < 60000 && !Printed(output).Contains(text); waited += 50)
-                Thread.Sleep(50);
         }
 
         public static string Run(TestServer server, string dataFolder, params string[] commands)
@@ -104,13 +81,14 @@ namespace SybeDex.Tests
         {
             readonly Process _process;
             readonly StringBuilder _output = new StringBuilder();
+            readonly StringBuilder _log = new StringBuilder();
             int _seen;
 
             internal Session(Process process)
             {
                 _process = process;
                 _process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (_output) _output.AppendLine(e.Data); };
-                _process.ErrorDataReceived += (s, e) => { };
+                _process.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (_log) _log.AppendLine(e.Data); };
                 _process.BeginOutputReadLine();
                 _process.BeginErrorReadLine();
             }
@@ -118,6 +96,14 @@ namespace SybeDex.Tests
             public string Output
             {
                 get { lock (_output) return _output.ToString(); }
+            }
+
+            /// <summary>
+            /// What the app wrote to its console.
+            /// </summary>
+            public string Log
+            {
+                get { lock (_log) return _log.ToString(); }
             }
 
             public void Send(params string[] commands)
@@ -162,8 +148,13 @@ namespace SybeDex.Tests
                 return part.Substring(part.LastIndexOf("$ screen", StringComparison.Ordinal));
             }
 
-            public void Dispose()
+            /// <summary>
+            /// Quits the app and waits until the device has ended and all its output is read.
+            /// </summary>
+            public void End()
             {
+                if (_process.HasExited)
+                    return;
                 try
                 {
                     Send("quit");
@@ -172,8 +163,17 @@ namespace SybeDex.Tests
                 catch (IOException)
                 {
                 }
-                if (!_process.WaitForExit(20000))
+                if (!_process.WaitForExit(180000))
+                {
                     _process.Kill();
+                    throw new TimeoutException("the device did not end:\n" + Output);
+                }
+                _process.WaitForExit();
+            }
+
+            public void Dispose()
+            {
+                End();
                 _process.Dispose();
             }
         }
