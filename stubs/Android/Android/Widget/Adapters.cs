@@ -64,34 +64,22 @@ namespace Android.Widget
 
         public class ItemClickEventArgs : EventArgs
         {
-            internal ItemClickEventArgs(AdapterView parent, View view, int position, long id)
+            internal ItemClickEventArgs(int position)
             {
-                Parent = parent;
-                View = view;
                 Position = position;
-                Id = id;
             }
 
-            public AdapterView Parent { get; }
-            public View View { get; }
             public int Position { get; }
-            public long Id { get; }
         }
 
         public class ItemSelectedEventArgs : EventArgs
         {
-            internal ItemSelectedEventArgs(AdapterView parent, View view, int position, long id)
+            internal ItemSelectedEventArgs(int position)
             {
-                Parent = parent;
-                View = view;
                 Position = position;
-                Id = id;
             }
 
-            public AdapterView Parent { get; }
-            public View View { get; }
             public int Position { get; }
-            public long Id { get; }
         }
 
         public event EventHandler<ItemClickEventArgs> ItemClick;
@@ -165,10 +153,10 @@ namespace Android.Widget
         internal void PerformItemClick(int position)
         {
             var row = Rows.ElementAtOrDefault(position) ?? throw new HostException("the list has no row " + position + " (it has " + Rows.Count + ")");
-            ItemClick?.Invoke(this, new ItemClickEventArgs(this, row, position, _adapter.GetItemId(position)));
+            ItemClick?.Invoke(this, new ItemClickEventArgs(position));
         }
 
-        internal void RaiseItemSelected(int position) => ItemSelected?.Invoke(this, new ItemSelectedEventArgs(this, Rows.FirstOrDefault(), position, _adapter.GetItemId(position)));
+        internal void RaiseItemSelected(int position) => ItemSelected?.Invoke(this, new ItemSelectedEventArgs(position));
 
         /// <summary>A tap on a row is the row's item click.</summary>
         internal override bool HandleTap(View fromChild)
