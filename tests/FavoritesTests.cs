@@ -34,14 +34,7 @@ namespace SybeDex.Tests
 
             public OtherServer()
             {
-                var source = Path.Combine(TestServer.RepositoryRoot(), "stubs", "Server", "data");
-                var data = Path.Combine(Path.GetTempPath(), "sybedex-otherdata-" + Path.GetRandomFileName());
-                foreach (var file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
-                {
-                    var target = Path.Combine(data, file.Substring(source.Length + 1));
-                    Directory.CreateDirectory(Path.GetDirectoryName(target));
-                    File.Copy(file, target);
-                }
+                var data = TestServer.CopyOfSampleData();
                 Replace(Path.Combine(data, "vv-sybe-oost", "config.json"), "/club.rss", "/weg.rss");
                 Replace(Path.Combine(data, "vv-sybe-oost", "poules.json"), "\"UitTeamId\":\"102\",\"Dag\":6,", "\"UitTeamId\":\"102\",\"Dag\":60,");
                 Replace(Path.Combine(data, "clubapp", "vertaling.json"), "\"Sleutel\":\"teams_titel\",\"Tekst\":\"Teams\"", "\"Sleutel\":\"teams_titel\",\"Tekst\":\"Alle teams\"");

@@ -177,13 +177,7 @@ namespace SybeDex.Tests
         [Fact]
         public void AnEmptyFeedShowsTheNoDataPanel()
         {
-            var data = Path.Combine(Path.GetTempPath(), "sybedex-data-" + Path.GetRandomFileName());
-            foreach (var file in Directory.GetFiles(_server.DataFolder, "*", SearchOption.AllDirectories))
-            {
-                var copy = Path.Combine(data, file.Substring(_server.DataFolder.Length + 1));
-                Directory.CreateDirectory(Path.GetDirectoryName(copy));
-                File.Copy(file, copy);
-            }
+            var data = TestServer.CopyOfSampleData();
             File.WriteAllText(Path.Combine(data, "vv-sybe-oost", "media.json"), "[]");
             using (var server = new TestServer(0, data))
             {

@@ -149,14 +149,7 @@ namespace SybeDex.Tests
 
             static string Copy()
             {
-                string from = Path.Combine(TestServer.RepositoryRoot(), "stubs", "Server", "data");
-                string to = TestDevice.NewDataFolder();
-                foreach (var file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-                {
-                    var target = Path.Combine(to, file.Substring(from.Length + 1));
-                    Directory.CreateDirectory(Path.GetDirectoryName(target));
-                    File.Copy(file, target);
-                }
+                string to = TestServer.CopyOfSampleData();
                 var club = Path.Combine(to, "vv-sybe-oost");
                 var teams = File.ReadAllText(Path.Combine(club, "teams.json")).TrimEnd().TrimEnd(']');
                 File.WriteAllText(Path.Combine(club, "teams.json"), teams + ",{\"TeamId\":\"103\",\"Name\":\"Sybe Oost 3\",\"Categorie\":\"Senioren\",\"Wedstrijddag\":\"zondag\"}]");

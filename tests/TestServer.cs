@@ -85,7 +85,7 @@ namespace SybeDex.Tests
             get { lock (_requests) return _requests.ToArray(); }
         }
 
-        public static string RepositoryRoot()
+        static string RepositoryRoot()
         {
             for (var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); dir != null; dir = dir.Parent)
             {
@@ -93,6 +93,22 @@ namespace SybeDex.Tests
                     return dir.FullName;
             }
             throw new Exception("stubs/Server not found above " + AppDomain.CurrentDomain.BaseDirectory);
+        }
+
+        /// <summary>
+        /// A copy of the sample data in a new temporary folder, for a test to change.
+        /// </summary>
+        public static string CopyOfSampleData()
+        {
+            string from = Path.Combine(RepositoryRoot(), "stubs", "Server", "data");
+            string to = Path.Combine(Path.GetTempPath(), "sybedex-data-" + Path.GetRandomFileName());
+            foreach (var file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+            {
+                var target = Path.Combine(to, file.Substring(from.Length + 1));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target);
+            }
+            return to;
         }
 
         /// <summary>
