@@ -224,10 +224,10 @@ namespace SybeDex.Tests
         }
 
         [Fact]
-        public void MoreShowsOnePageOrListsSeveralThatOpenAndTheFeedbackItemWritesAnEmail()
+        public void MoreShowsOnePageOrListsSeveralThatOpenAndTheFeedbackItemWritesAnEmailAndTheShareItemShares()
         {
             var output = Run(_server, "tap LeftButton", "item Menu 5", "wait", "screen", "tap LeftButton", "item Menu 6", "wait", "screen",
-                "item listview 0", "wait", "screen", "back", "item listview 2", "wait");
+                "item listview 0", "wait", "screen", "back", "item listview 2", "wait", "back", "item listview 3", "wait");
             var s = Screens(output);
 
             Assert.Equal("WebView html_view page \"VV Sybe Oost Opgericht in 1952, thuis op Sportpark De Sybe.\"", Line(s[0], "WebView html_view"));
@@ -238,6 +238,7 @@ namespace SybeDex.Tests
             Assert.Contains("» outside app: chooser \"Probleem melden\" for action android.intent.action.SENDTO, data mailto:support@clubapp.example, "
                 + "extras {android.intent.extra.SUBJECT=Probleem melden, android.intent.extra.TEXT=App: nl.freed.sybedex2\nVersie: 2.0.1\nToestel: ", output);
             Assert.Matches("\nAndroid: [0-9]", output);
+            Assert.Contains("» outside app: action android.intent.action.SEND, type text/plain, extras {android.intent.extra.TEXT=Volg VV Sybe Oost:", output);
         }
 
         [Fact]

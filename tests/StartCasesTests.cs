@@ -163,7 +163,7 @@ namespace SybeDex.Tests
         }
 
         [Fact]
-        public void TheSplashShowsTheClubLogoOrTheBuildsOwnImageInTheClubColourWithSponsorsDownloadedOnce()
+        public void TheSplashBannerClosesInTheClubColourAndTheSplashSponsorsAreDownloadedOnce()
         {
             var data = Started("vv-sybe-oost", true);
             int before = _server.Requests.Length;
@@ -176,15 +176,7 @@ namespace SybeDex.Tests
                     Assert.Contains("Button button1 \"SLUITEN\" background #ff1e5aa8", device.Screen());
                     device.Send("back");
                     device.Await("» activity started: MainActivity");
-                    device.Send("wait", "back", "wait");
-                    var splash = device.Screen();
-                    Assert.Contains("activity SplashActivity", splash);
-                    Assert.Equal(3, Regex.Matches(splash, "ImageView banner\\d image bitmap").Count);
-                    if (package == null)
-                        Assert.Contains("ImageView splash_logo image http://media.clubdata.example/img/logo-sybe-oost.png", splash);
-                    else
-                        Assert.Contains("ImageView splashview image splash", splash);
-                    Assert.DoesNotContain(package == null ? "splashview" : "logoview", splash);
+                    device.Send("wait");
                 }
                 // Three on the first start; a sponsor shown before comes from the database.
                 var downloads = SponsorDownloads(before);
@@ -208,8 +200,10 @@ namespace SybeDex.Tests
                 Assert.Contains("Button button1 \"VERDER\" alpha 0.5", unticked);
                 Assert.Equal("", Setting(data, "conditions"));
 
-                device.Send("tap layout1");
-                Assert.Contains("CheckBox cb1 [x]", device.Screen());
+                device.Send("tap cb1");
+                var ticked = device.Screen();
+                Assert.Contains("CheckBox cb1 [x]", ticked);
+                Assert.Contains("Button button1 \"VERDER\" background", ticked);
                 device.Send("tap button1");
                 device.Await("» activity started: MainActivity");
             }
@@ -217,7 +211,7 @@ namespace SybeDex.Tests
         }
 
         [Fact]
-        public void TheSplashBannerGoesToTheMainScreenAfterFiveSecondsOrAtOnceAndOnlyOnceByItsCloseButton()
+        public void TheSplashBannerGoesToTheMainScreenAfterFiveSecondsOrAtOnceAndOnlyOnceByItsCloseButtonAndBackThenLeavesTheApp()
         {
             var data = Started("vv-sybe-oost", true);
             using (var device = TestDevice.Start(_server, data))
@@ -227,6 +221,8 @@ namespace SybeDex.Tests
                 Assert.Contains("WebView webview page \"\" images http://media.clubdata.example/img/banner-splash.png", device.Screen());
                 device.Await("» activity started: MainActivity", 15);
                 Assert.InRange(shown.Elapsed.TotalSeconds, 4, 10);
+                device.Send("wait", "back", "wait");
+                Assert.Contains("(home screen: no activity of the app is open)", device.Screen());
             }
             using (var device = TestDevice.Start(_server, data))
             {

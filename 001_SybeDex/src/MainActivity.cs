@@ -291,7 +291,7 @@ namespace SybeDex
 			}
 		}
 
-		private void share(){
+		internal void share(){
 			if (AppData.Config != null) {
 				// share app
 				Intent shareIntent = new Intent();

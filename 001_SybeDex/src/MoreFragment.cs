@@ -116,8 +116,8 @@ namespace SybeDex
 			this.Activity.StartActivity(Intent.CreateChooser(intent, Extensions.Translate("probleem_mail_titel")));
 		}
 
-		private static void showShare() {
-			System.Console.WriteLine("share");
+		private void showShare() {
+			((MainActivity)this.Activity).share();
 		}
 
 		private void showDetail(string title, string content) {

@@ -487,13 +487,14 @@ namespace SybeDex
         }
 
         /// <summary>
-        /// The splash is not finished here, so it stays under the banner screen.
+        /// The splash finishes here too, so that Back from the main screen does not return to it.
         /// </summary>
         void loadSplashBanner(string html)
         {
             var intent = new Intent(this, typeof(SplashBannerScreen));
             intent.PutExtra("banner", html);
             StartActivity(intent);
+            Finish();
         }
 
         void loadMain()
