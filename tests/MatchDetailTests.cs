@@ -68,6 +68,20 @@ namespace SybeDex.Tests
         }
 
         [Fact]
+        public void AMatchOfTwoOtherClubsOfThePouleOpensWithTheHomeTeamsGroundOnTheMap()
+        {
+            var screen = Lines(TeamsTests.ToTeams(_server, TestDevice.NewDataFolder(), "location 52.2 6.85", "item list_key 1", "wait", "item list 0", "wait",
+                "item spinner 1", "wait", "page pager 1", "item MemberListView 1", "wait", "page match_pager 1", "wait", "screen"));
+
+            Assert.Contains("» activity started: MatchDetailScreen", screen);
+            Assert.Contains("TextView state \"0-2\"\nTextView competitionName \"BEKER POULE B\"", screen);
+            Assert.Contains("FocusTextView clubName \"SC MEERWOLD\"", screen);
+            Assert.Contains("FocusTextView clubName \"RKVV LINDEOORD\"", screen);
+            Assert.Contains("MapView mapView map at 52.3502,6.7455 zoom 16, markers 52.3502,6.7455\nTextView LocationName \"Sportpark Meerwold\"", screen);
+            Assert.Contains("TextView DistanceValue \"20 MIN.(VANAF HUIDIGE LOCATIE)\"", screen);
+        }
+
+        [Fact]
         public void WithLocationOffATapOnTheEstimateOpensTheLocationSettingsAndBackWithAPositionItShowsTheTime()
         {
             var screen = FirstStart(TestDevice.NewDataFolder(), "grant", "location off", "tap state", "wait",

@@ -54,7 +54,7 @@ public static class ClubData
         if (parts.Length == 3 && parts[1] == "nieuws" && parts[2] == "pages")
             return List(Rows(club, "pages.json"));
         if (parts.Length == 3 && parts[1] == "wedstrijd")
-            return List(ClubMatches(club).Where(m => (string)m.Item2["MatchId"] == parts[2]).Select(m => m.Item2).Take(1));
+            return List(Matches(club).Where(m => (string)m.Item2["MatchId"] == parts[2]).Select(m => m.Item2).Take(1));
         if (parts.Length == 8 && parts[1] == "competities")
             return Competition(club, parts[2], parts[3], parts[4], parts[5], parts[6], parts[7]);
         return List(null);
@@ -143,6 +143,10 @@ public static class ClubData
             ["ThuisClub"] = teams[home]?["Naam"], ["UitClub"] = teams[away]?["Naam"],
             ["ThuisLogo"] = teams[home]?["Logo"], ["UitLogo"] = teams[away]?["Logo"]
         };
+        // A match that names no venue of its own is played at the home team's ground.
+        if (match["FacilityNaam"] == null && teams[home]?["Accommodatie"] is JObject ground)
+            foreach (var property in ground.Properties())
+                record[property.Name] = property.Value;
         foreach (var property in match.Properties().Where(p => p.Name != "Dag" && p.Name != "Tijd" && p.Name != "Uren" && p.Name != "Periode"))
             record[property.Name] = property.Value;
         if (poule["CompetitieType"] != null)
@@ -150,16 +154,21 @@ public static class ClubData
         return record;
     }
 
-    /// <summary>Every match that a club team plays, with its moment.</summary>
-    static IEnumerable<Tuple<DateTime, JObject>> ClubMatches(string club)
+    /// <summary>Every match of the club's poules, with its moment.</summary>
+    static IEnumerable<Tuple<DateTime, JObject>> Matches(string club)
     {
         var teams = ClubTeams(club);
         return from poule in Rows(club, "poules.json")
                from JObject match in poule["Wedstrijden"]
-               where teams.Contains((string)match["ThuisTeamId"]) || teams.Contains((string)match["UitTeamId"])
                let when = Routes.When(match)
                orderby when
                select Tuple.Create(when, MatchRecord(poule, match, when, teams));
+    }
+
+    /// <summary>Every match that a club team plays, with its moment.</summary>
+    static IEnumerable<Tuple<DateTime, JObject>> ClubMatches(string club)
+    {
+        return Matches(club).Where(m => (string)m.Item2["ClubTeamId"] != null);
     }
 
     /// <summary>
@@ -252,7 +261,7 @@ public static class ClubData
         string file;
         try { bytes = form.TryGetValue("file", out file) ? Convert.FromBase64String(file) : null; } catch (FormatException) { }
         if ((type != "photos" && type != "videos") || bytes == null || bytes.Length == 0 || matchId.Contains("_")
-            || !ClubMatches(club).Any(m => (string)m.Item2["MatchId"] == matchId))
+            || !Matches(club).Any(m => (string)m.Item2["MatchId"] == matchId))
             return Answer("9994", "Upload niet geaccepteerd");
         string id = Guid.NewGuid().ToString("N").Substring(0, 8);
         File.WriteAllBytes(Path.Combine(Program.UploadDir, string.Join("_", club, matchId, type, Routes.UnixTime(DateTime.Now), id) + (type == "photos" ? ".jpg" : ".mp4")), bytes);
