@@ -146,18 +146,30 @@ namespace SybeDex.Tests
         {
             var file = Path.Combine(TestEnvironment.DataFolder, "feed.xml");
             File.WriteAllText(file, "\uFEFF <?xml version=\"1.0\"?><rss><channel><item><title>Een</title><description>&lt;p&gt;tekst&lt;/p&gt;</description><link>http://x.example/1</link>"
-                + "<pubDate>Mon, 02 Mar 2026 10:00:00 +0000</pubDate><enclosure url=\"http://x.example/1.jpg\" /></item><item><title>Twee</title></item></channel></rss>");
+                + "<pubDate>Mon, 02 Mar 2026 10:00:00 +0000</pubDate><enclosure url=\"http://x.example/1.jpg\" /></item><item><title>Twee</title></item>"
+                + "<item><title>Drie</title><pubDate>Tue, 03 Mar 2026 09:30:00 EST</pubDate></item></channel></rss>");
             var parser = new RSSParser<RSSEntry>(new RSSFeed { Bron = new Uri(file).AbsoluteUri, Bronvermelding = "Clubblad" });
 
-            parser.Refresh();
+            // on a Dutch phone, whose month names differ
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("nl-NL");
+            try
+            {
+                parser.Refresh();
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
 
-            Assert.Equal(2, parser.AllItems.Count);
+            Assert.Equal(3, parser.AllItems.Count);
             var first = parser.AllItems[0];
             Assert.Equal("<p>tekst</p>", first.Content);
             Assert.Equal("http://x.example/1.jpg", first.Image);
             Assert.Equal("Clubblad", first.FeedSource);
             Assert.NotNull(first.Published);
             Assert.Null(parser.AllItems[1].Published);
+            Assert.Equal(new DateTime(2026, 3, 3, 9, 30, 0), parser.AllItems[2].Published);
         }
 
         [Fact]
@@ -174,6 +186,18 @@ namespace SybeDex.Tests
             Assert.Equal(42, result);
             Assert.True(failed.Wait(5000));
             Assert.False(failedRanSuccess);
+
+            var cancelled = new System.Threading.ManualResetEventSlim();
+            new AppResult<int>(System.Threading.Tasks.Task.FromCanceled<int>(new System.Threading.CancellationToken(true))).OnCancelled(r => cancelled.Set());
+            Assert.True(cancelled.Wait(5000));
+        }
+
+        [Fact]
+        public void ACategoryListsItsTeamsAndLeavesOutATeamWithoutOne()
+        {
+            AppData.Teams = new List<Team> { new Team { TeamId = "1", Categorie = "Senioren" }, new Team { TeamId = "2" } };
+
+            Assert.Equal("1", AppData.GetTeamsCategorie("senioren").Wait().Result.Single().TeamId);
         }
     }
 }

@@ -93,6 +93,26 @@ namespace SybeDex.Tests
         }
 
         [Fact]
+        public void WithoutASessionEachRequestEndsAndTheListsAreEmpty()
+        {
+            // a club without subscription gets no session, so the server answers "session unknown" to each request
+            ApiParserDWS.Default.Init("sv-sybe-west");
+            ApiParserDWS.Default.SessionId = "";
+            try
+            {
+                Assert.Equal(ApiParserDWS.ResultCode.SessieVerlopen, ApiParserDWS.Default.GetAPIList<Match>(true).ResultCode);
+                Assert.Equal("", ApiParserDWS.Default.GetBannerUrl());
+                Assert.Empty(AppData.GetMatchesRecent(false, MatchState.Result).Wait().Result);
+                Assert.Empty(AppData.GetMediaMatch("c119").Wait().Result);
+                Assert.Null(AppData.GetPage("1").Wait().Result);
+            }
+            finally
+            {
+                Assert.True(AppData.Init(Club).Wait().Result.Result);
+            }
+        }
+
+        [Fact]
         public void TeamsComeWithTheirCompetitionsInTwoCategories()
         {
             AppData.Teams = new List<Team>();

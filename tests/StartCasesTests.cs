@@ -139,14 +139,14 @@ namespace SybeDex.Tests
         }
 
         [Fact]
-        public void AnUnknownClubAndOneWithoutSubscriptionShowTheirMessageAndOkForgetsTheSavedClub()
+        public void AnUnknownClubAndOneWithoutSubscriptionShowTheirMessageAndOkForgetsTheClubAndOpensTheClubList()
         {
             var unknown = Started(null, false);
             using (var device = TestDevice.Start(_server, unknown, "nl.freed.fc_onbekend"))
             {
                 device.Await("» dialog shown: message \"Deze club is niet gevonden.\", positive \"Oké\"");
                 device.Send("dialog positive");
-                device.Await("» dialog shown: message \"Deze club is niet gevonden.\"");
+                device.Await("» activity started: ClubSelectScreen");
             }
             Assert.Equal("", Setting(unknown, "clubcode"));
 
@@ -155,7 +155,7 @@ namespace SybeDex.Tests
             {
                 device.Await("» dialog shown: message \"Deze club heeft geen abonnement op de app.\", positive \"Oké\"");
                 device.Send("dialog positive");
-                device.Await("» dialog shown: message \"Deze club heeft geen abonnement op de app.\"");
+                device.Await("» activity started: ClubSelectScreen");
             }
             Assert.Equal("", Setting(data, "clubcode"));
             using (var device = TestDevice.Start(_server, data))
@@ -182,6 +182,21 @@ namespace SybeDex.Tests
                 var downloads = SponsorDownloads(before);
                 Assert.InRange(downloads.Length, 3, 4);
                 Assert.Equal(downloads.Length, downloads.Distinct().Count());
+            }
+        }
+
+        [Fact]
+        public void SponsorImagesThatCannotBeDownloadedAreLeftOutAndTheStartGoesOn()
+        {
+            var copy = TestServer.CopyOfSampleData();
+            foreach (var image in Directory.GetFiles(Path.Combine(copy, "images"), "sponsor-*"))
+                File.Delete(image);
+            using (var server = new TestServer(0, copy))
+            {
+                var output = TestDevice.Run(server, Started("vv-sybe-oost", true), "wait", "wait 6", "wait");
+
+                Assert.Contains("» activity started: MainActivity", output);
+                Assert.DoesNotContain("FATAL EXCEPTION", output);
             }
         }
 

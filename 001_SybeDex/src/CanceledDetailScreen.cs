@@ -193,10 +193,18 @@ namespace SybeDex
 
 				});
 
+				// A failed fetch stops the spinner and shows the no-data panel.
+				result.OnError(e => RunOnUiThread(() =>
+				{
+					FeedRefresher.Refreshing = false;
+					ToggleData(false);
+				}));
+
 			}
 			else RunOnUiThread(() =>
 			{
 				Console.WriteLine("ERROR PROGRAM DATA");
+				FeedRefresher.Refreshing = false;
 				ToggleData(false);
 
 			});

@@ -123,16 +123,24 @@ namespace SybeDex
 
             viewHolderTag.State.SetTypeface(SybeDex.Medium, TypefaceStyle.Normal);
 
-            // With no logo URL the image view is left as it is, so a recycled row can still show
-            // the previous match's logo.
+            // With no logo URL the image view is cleared, so a recycled row shows no previous
+            // match's logo.
             if (!String.IsNullOrEmpty(match.ThuisLogo))
             {
                 Picasso.With(context).Load(match.ThuisLogo).Fit().CenterInside().Into(viewHolderTag.HomeLogo);
+            }
+            else
+            {
+                Picasso.With(context).Load((string)null).Into(viewHolderTag.HomeLogo);
             }
 
             if (!String.IsNullOrEmpty(match.UitLogo))
             {
                 Picasso.With(context).Load(match.UitLogo).Fit().CenterInside().Into(viewHolderTag.AwayLogo);
+            }
+            else
+            {
+                Picasso.With(context).Load((string)null).Into(viewHolderTag.AwayLogo);
             }
 
             viewHolderTag.State.Text = match.StateText;

@@ -143,6 +143,7 @@ namespace SybeDex
 
 					ParentActivity.RunOnUiThread (delegate {
 						System.Console.WriteLine("NO PROGRAM DATA");
+						FeedRefresher.Refreshing = false;
 						ToggleData(false);
 					});
 				}

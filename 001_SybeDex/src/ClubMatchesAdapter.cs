@@ -239,10 +239,18 @@ namespace SybeDex
             {
                 Picasso.With(context).Load(item.ThuisLogo).Fit().CenterInside().Into(viewHolderTag.HomeIcon);
             }
+            else
+            {
+                Picasso.With(context).Load((string)null).Into(viewHolderTag.HomeIcon);
+            }
 
             if (!String.IsNullOrEmpty(item.UitLogo))
             {
                 Picasso.With(context).Load(item.UitLogo).Fit().CenterInside().Into(viewHolderTag.AwayIcon);
+            }
+            else
+            {
+                Picasso.With(context).Load((string)null).Into(viewHolderTag.AwayIcon);
             }
 
 

@@ -72,10 +72,14 @@ namespace SybeDex
 			holder.IconBackground.Background.SetColorFilter (AppUtils.GetColor(Resource.Color.body_text_1), PorterDuff.Mode.SrcAtop);
 			holder.Inner.Background.SetColorFilter (AppUtils.GetColor(2131099744), PorterDuff.Mode.SrcAtop);
             
-            // Rows with no logo keep whatever image the recycled view last showed.
+            // A row with no logo is cleared, so a recycled view shows no other club's logo.
             if (!string.IsNullOrEmpty(items[position].Logo))
 			{
                 Picasso.With(context).Load(items[position].Logo).Fit().CenterInside().Into(holder.Icon);
+			}
+			else
+			{
+                Picasso.With(context).Load((string)null).Into(holder.Icon);
 			}
 
 			// Odd rows are transparent and even rows get a faint tint, giving alternating stripes;

@@ -214,10 +214,18 @@ namespace SybeDex
 			{
 				Picasso.With(context).Load(ele.Match.ThuisLogo).Fit().CenterInside().Into(holder.HomeLogo);
 			}
+			else
+			{
+				Picasso.With(context).Load((string)null).Into(holder.HomeLogo);
+			}
 
 			if (!string.IsNullOrEmpty(ele.Match.UitLogo))
 			{
 				Picasso.With(context).Load(ele.Match.UitLogo).Fit().CenterInside().Into(holder.AwayLogo);
+			}
+			else
+			{
+				Picasso.With(context).Load((string)null).Into(holder.AwayLogo);
 			}
 
 

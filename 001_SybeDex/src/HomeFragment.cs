@@ -131,8 +131,7 @@ namespace SybeDex
 
 						if (data != null) {
 
-							// Copies the result into a new list, so clicks index the same list the
-							// adapter shows.
+							// Copies the result into a new list for the new adapter.
 							items = new List<NewsItem>();
 							foreach (NewsItem item in data) {
 								items.Add(item);
@@ -170,9 +169,9 @@ namespace SybeDex
 		}
 
 		private void onFeedItemClick(object sender, AdapterView.ItemClickEventArgs e) {
-			// Position indexes items, which is only set once a feed load succeeds; with no adapter
-			// set there are no rows to click.
-			NewsItem tmp = (NewsItem)items[e.Position];
+			// The item is taken from the adapter whose rows were tapped, not from items, which a
+			// refresh may already have replaced.
+			NewsItem tmp = (NewsItem)adapter[e.Position];
 
 			// For example a date of 3 March gives "03 MAR" under the invariant culture; other
 			// cultures give their own month abbreviation.
@@ -204,7 +203,7 @@ namespace SybeDex
 
 		/// <summary>
 		/// Hides the score strip and loader whenever the builder reports failure, gives no args or
-		/// returns no items.
+		/// returns no items; once the fragment has left its activity nothing is shown.
 		/// </summary>
 		private void scoreBuilderCompleted(object sender, EventArgs e) {
 
@@ -212,7 +211,7 @@ namespace SybeDex
 				var args = e as ScoreBuilder.CompletedEventArgs;
 
 				if (args != null && args.Success) {
-					Activity.RunOnUiThread(() => {
+					Activity?.RunOnUiThread(() => {
 						if (scoreView != null) {
 							scoreView.Visibility = ViewStates.Visible;
 						}
@@ -242,13 +241,13 @@ namespace SybeDex
 						}
 					});
 				} else {
-					Activity.RunOnUiThread(() => {
+					Activity?.RunOnUiThread(() => {
 						loader.Visibility = ViewStates.Gone;
 						scoreView.Visibility = ViewStates.Gone;
 					});
 				}
 			} else {
-				Activity.RunOnUiThread(() => {
+				Activity?.RunOnUiThread(() => {
 					loader.Visibility = ViewStates.Gone;
 					scoreView.Visibility = ViewStates.Gone;
 				});
@@ -279,7 +278,7 @@ namespace SybeDex
 							sb.Completed += scoreBuilderCompleted;
 							sb.Start();
 						} else {
-							Activity.RunOnUiThread(() => {
+							Activity?.RunOnUiThread(() => {
 								loader.Visibility = ViewStates.Gone;
 								scoreView.Visibility = ViewStates.Gone;
 							});
@@ -289,14 +288,14 @@ namespace SybeDex
 					matchRes.OnError((AggregateException ex) => {
 						Console.WriteLine("### MATCH DATA ERROR ###");
 
-						Activity.RunOnUiThread(() => {
+						Activity?.RunOnUiThread(() => {
 							if (loader != null) {
 								loader.Visibility = ViewStates.Gone;
 							}
 						});
 					});
 				} else {
-					Activity.RunOnUiThread(() => {
+					Activity?.RunOnUiThread(() => {
 						if (loader != null) {
 							scoreView.Visibility = ViewStates.Gone;
 							loader.Visibility = ViewStates.Gone;

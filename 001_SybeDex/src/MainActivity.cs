@@ -172,7 +172,7 @@ namespace SybeDex
 
 			// The settings entry is appended after the server items, so item 0 stays the home
 			// item.
-			if (SybeDex.IsUniversal) {
+			if (SybeDex.IsUniversal && menuItems != null) {
 				menuItems.Add (new BL.MenuItem {
 					Titel = Extensions.Translate ("menu_instellingen"),
 					Id = AppConstants.SETTINGSID
@@ -347,8 +347,8 @@ namespace SybeDex
 					// Min and max
 					if (dif < 0) {
 						dif = 0;
-					} else if (dif > rightMenuWidth) {
-						dif = rightMenuWidth;
+					} else if (dif > leftMenuWidth) {
+						dif = leftMenuWidth;
 					}
 				} else if (v.Tag.ToString () == "right") {
 					leftMenu.Visibility = ViewStates.Gone;

@@ -334,14 +334,17 @@ namespace SybeDex
                     Console.WriteLine("### VIDEO/IMAGE CAPTURE : " + file.AbsolutePath + " ###");
                     addToGallery(file);
 
+                    // The upload reads and encodes the file off the UI thread; a match that is
+                    // still loading, as after a recreation, is fetched first.
+                    var upload = file;
                     if(requestCode == AppConstants.TAKEVIDEO)
                     {
-                        UploadMedia(match, file, "videos");
+                        Task.Run(() => UploadMedia(match ?? AppData.GetMatch(matchId, clubTeamId, compId).Wait().Result, upload, "videos"));
                     }
 
                     else
                     {
-                        UploadMedia(match, file, "photos");
+                        Task.Run(() => UploadMedia(match ?? AppData.GetMatch(matchId, clubTeamId, compId).Wait().Result, upload, "photos"));
                     }
 
                 }
@@ -364,14 +367,15 @@ namespace SybeDex
                     // the field file.
                     file = new File(AppUtils.GetRealPathFromURI(this, data.Data));
 
+                    var upload = file;
                     if(requestCode == AppConstants.SELECTVIDEO)
                     {
-                        UploadMedia(match, file, "videos");
+                        Task.Run(() => UploadMedia(match ?? AppData.GetMatch(matchId, clubTeamId, compId).Wait().Result, upload, "videos"));
                     }
 
                     else
                     {
-                        UploadMedia(match, file, "photos");
+                        Task.Run(() => UploadMedia(match ?? AppData.GetMatch(matchId, clubTeamId, compId).Wait().Result, upload, "photos"));
                     }
 
 				}

@@ -17,8 +17,8 @@ namespace SybeDex
 		private readonly List<MatchTabItem> items;
 		private Activity context;
 		/// <summary>
-		/// Holds created pages in creation order; the lifecycle forwarding indexes it by tab
-		/// position.
+		/// Holds the last created page of each tab at its position, as the lifecycle forwarding
+		/// indexes it.
 		/// </summary>
 		private readonly List<View> views;
 		private Bundle bundle;
@@ -72,7 +72,9 @@ namespace SybeDex
 				break;
 			}
 
-			views.Add(itemView);
+			while (views.Count <= position)
+				views.Add(null);
+			views[position] = itemView;
 			container.AddView (itemView);
 
 			return itemView;

@@ -187,10 +187,10 @@ namespace SybeDex
             locationTitle.SetTypeface(SybeDex.Medium, TypefaceStyle.Normal);
 
             locationAddress = FindViewById<TextView>(Resource.Id.LocationAddress);
-            locationTitle.SetTypeface(SybeDex.Regular, TypefaceStyle.Normal);
+            locationAddress.SetTypeface(SybeDex.Regular, TypefaceStyle.Normal);
 
             locationZipcode = FindViewById<TextView>(Resource.Id.LocationZipcode);
-            locationTitle.SetTypeface(SybeDex.Regular, TypefaceStyle.Normal);
+            locationZipcode.SetTypeface(SybeDex.Regular, TypefaceStyle.Normal);
 
             distanceTitle = FindViewById<TextView>(Resource.Id.DistanceTitle);
             distanceTitle.SetTypeface(SybeDex.Medium, TypefaceStyle.Normal);
@@ -399,14 +399,24 @@ namespace SybeDex
 				// position exists, so a tap no longer asks to turn GPS on.
 				estimate.Click -= showGpsDialog;
 
-                var data = await FetchDataAsync(url);
+                DistanceItem data;
+                try
+                {
+                    data = await FetchDataAsync(url);
+                }
+                catch (System.Exception)
+                {
+                    data = null;
+                }
 
                 distanceLoader.Visibility = ViewStates.Gone;
 
                 // Takes the first row and first element only. One origin and one destination are
-                // sent, so the matrix is 1x1; an empty result would throw here inside an async
-                // void, with no caller to catch it.
-                var duration = data.Rows.ElementAt(0).Elements.ElementAt(0).Duration.Text;
+                // sent, so the matrix is 1x1; a failed request or a result without a duration
+                // leaves the estimate empty.
+                var duration = data?.Rows.FirstOrDefault()?.Elements.FirstOrDefault()?.Duration?.Text;
+                if (duration == null)
+                    return;
 
                 distanceValue.Text = (duration + "(VANAF HUIDIGE LOCATIE)").ToUpper();
 
@@ -424,11 +434,13 @@ namespace SybeDex
         {
             HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(url);
 
-            WebResponse response = await request.GetResponseAsync();
-            Stream stream = response.GetResponseStream();
-            JsonValue jsonDoc = await Task.Run(() => JsonValue.Load(stream));
+            using (WebResponse response = await request.GetResponseAsync())
+            using (Stream stream = response.GetResponseStream())
+            {
+                JsonValue jsonDoc = await Task.Run(() => JsonValue.Load(stream));
 
-            return new DistanceItem(jsonDoc);
+                return new DistanceItem(jsonDoc);
+            }
         }
 
         void getInfo()

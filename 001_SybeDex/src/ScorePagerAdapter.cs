@@ -311,8 +311,9 @@ namespace SybeDex
 
                 if (stats.Results.Count > 0)
                 {
-                    // Result i fills slot i, in order. The view offers four slots per team.
-                    for (int i = 0; i < stats.Results.Count; i++)
+                    // Result i fills slot i, in order. The view offers four slots per team; more
+                    // results than slots are left out.
+                    for (int i = 0; i < stats.Results.Count && i < games.Count; i++)
                     {
                         MatchResult mr = stats.Results[i];
                         // Each outcome sets its own letter and colour: Verloren gives "V" in red,

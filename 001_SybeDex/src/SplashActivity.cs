@@ -152,7 +152,8 @@ namespace SybeDex
                 if (requestCode == PERMISSION_ALL)
                 {
                     // Location counts as enabled only when every requested permission was granted.
-                    // One granted out of two still stores an empty flag.
+                    // One granted out of two, or an interrupted request with none, stores an empty
+                    // flag.
                     int count = permissions.Length;
                     int granted = 0;
 
@@ -166,7 +167,7 @@ namespace SybeDex
                         
                     System.Console.WriteLine("#PERMISSIONS : " + granted + "/" + count);
 
-                    if (granted == count)
+                    if (count > 0 && granted == count)
                     {
                         AppUtils.SaveSetting(AppConstants.LOCATIONENABLED, "true");
                         System.Console.WriteLine("### ON REQUEST PERMISSION GRANTED");
@@ -318,11 +319,12 @@ namespace SybeDex
                                 builder.SetTitle(response.MessageTitle);
                                 builder.SetMessage(response.Message);
                                 builder.SetCancelable(false);
-                                // On a rejected club the saved code is cleared before retrying.
-                                // The in-memory SybeDex.ClubCode is not cleared here.
+                                // On a rejected club the saved and the in-memory code are cleared,
+                                // so loadUi opens the club list.
                                 builder.SetPositiveButton(Extensions.Translate("knop_oke"), (a, b) =>
                                 {
                                     AppUtils.SaveSetting(AppConstants.CLUBCODE, string.Empty);
+                                    SybeDex.ClubCode = string.Empty;
                                     loadUi();
                                 });
 
@@ -413,8 +415,17 @@ namespace SybeDex
                 }
                 else
                 {
-                    Java.Net.URL url = new Java.Net.URL(sponsor.Banner);
-                    bmp = Android.Graphics.BitmapFactory.DecodeStream(url.OpenConnection().InputStream);
+                    // A failed download leaves the slot hidden, as a failed decode does.
+                    try
+                    {
+                        Java.Net.URL url = new Java.Net.URL(sponsor.Banner);
+                        using (var stream = url.OpenConnection().InputStream)
+                            bmp = Android.Graphics.BitmapFactory.DecodeStream(stream);
+                    }
+                    catch (Exception)
+                    {
+                        bmp = null;
+                    }
 
                     if (bmp != null)
                     {

@@ -51,7 +51,14 @@ namespace SybeDex
 				html = html.Replace ("width='320'", "width='100%' height='100%'");
 				mWebView.LoadDataWithBaseURL (null, html, "text/html", "utf-8", null);	
 			}
+		}
 
+		/// <summary>
+		/// The five seconds run while the banner is in front: a pause stops them and a resume
+		/// starts them again.
+		/// </summary>
+		protected override void OnResume () {
+			base.OnResume ();
 			// After five seconds the main screen opens on the UI thread unless the thread was
 			// aborted first.
 			waitThread = new Thread (() => {
@@ -59,6 +66,11 @@ namespace SybeDex
 				RunOnUiThread (loadMainScreen);
 			});
 			waitThread.Start ();
+		}
+
+		protected override void OnPause () {
+			waitThread?.Abort ();
+			base.OnPause ();
 		}
 
 		/// <summary>
@@ -75,6 +87,9 @@ namespace SybeDex
 		}
 
 		void loadMainScreen () {
+			// A timer callback already queued when the banner was closed does nothing.
+			if (IsFinishing)
+				return;
 			Intent intent = new Intent(this, typeof(MainActivity));
 			this.StartActivity(intent);
 			// Finishing removes the banner from the back stack.

@@ -259,16 +259,24 @@ namespace SybeDex
 				viewHolder.AwayIconBackground.Background.SetColorFilter (Color.ParseColor(SybeDex.Color), PorterDuff.Mode.SrcAtop);
 			}
 
-			// Without a logo URL the icon is left untouched, so a recycled row can keep showing
-			// the previous match's logo.
+			// Without a logo URL the icon is cleared, so a recycled row shows no previous
+			// match's logo.
 			if (!string.IsNullOrEmpty (matchItem.ThuisLogo))
 			{
 				Picasso.With (context).Load (matchItem.ThuisLogo).Fit ().CenterInside ().Into (viewHolder.HomeIcon);
+			}
+			else
+			{
+				Picasso.With (context).Load ((string)null).Into (viewHolder.HomeIcon);
 			}
 
 			if (!string.IsNullOrEmpty (matchItem.UitLogo))
 			{
 				Picasso.With (context).Load (matchItem.UitLogo).Fit ().CenterInside ().Into (viewHolder.AwayIcon);
+			}
+			else
+			{
+				Picasso.With (context).Load ((string)null).Into (viewHolder.AwayIcon);
 			}
 
 			// Alternating rows get a faint tinted background for striping.

@@ -124,13 +124,12 @@ namespace SybeDex
         }
 
         /// <summary>
-        /// The header id is the character code of the last character of Periode, so two periods
-        /// ending in the same character merge under one header. An empty Periode throws here.
+        /// The header id is the position of the first row with the same Periode, so each period
+        /// has a header of its own.
         /// </summary>
         public long GetHeaderId(int position)
         {
-            char firstChar = items[position].Periode.Substring(items[position].Periode.Length - 1, 1)[0];
-            return firstChar;
+            return items.FindIndex(r => r.Periode == items[position].Periode);
         }
 
         /// <summary>
@@ -364,6 +363,10 @@ namespace SybeDex
             if (!string.IsNullOrEmpty(item.Logo))
             {
                 Picasso.With(context).Load(item.Logo).Fit().CenterInside().Into(viewHolder.Icon);
+            }
+            else
+            {
+                Picasso.With(context).Load((string)null).Into(viewHolder.Icon);
             }
 
             // Even rows get a very faint black tint, odd rows stay transparent, matching the match

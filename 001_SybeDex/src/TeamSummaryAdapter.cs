@@ -299,8 +299,7 @@ namespace SybeDex
             viewHolder.RightDigit.SetTypeface(SybeDex.Bold, TypefaceStyle.Normal);
 
             viewHolder.Ranking.Visibility = ViewStates.Visible;
-            // Ranking 0 means no position is known and hides the badge; a null Stats leaves the
-            // badge visible with whatever text the recycled row held.
+            // Ranking 0 means no position is known and hides the badge, as a null Stats does.
             if (item.Stats != null)
             {
                 if (item.Stats.Ranking == 0)
@@ -313,7 +312,7 @@ namespace SybeDex
 
                 if (item.Stats.Results.Count > 0)
                 {
-                    for (int i = 0; i < item.Stats.Results.Count; i++)
+                    for (int i = 0; i < item.Stats.Results.Count && i < viewHolder.Games.Count; i++)
                     {
                         MatchResult result = item.Stats.Results[i];
                         // Won shows "W" in green, Tie "G" in orange, and every other result "V" in
@@ -345,6 +344,8 @@ namespace SybeDex
                 else
                     System.Console.WriteLine("NO RESULTS");
             }
+            else
+                viewHolder.Ranking.Visibility = ViewStates.Gone;
 
             viewHolder.TopLine.Visibility = ViewStates.Visible;
             // The first row hides its top connector line so the list does not start with a
@@ -357,11 +358,15 @@ namespace SybeDex
             viewHolder.IconBackground.Background.SetColorFilter(AppUtils.GetColor(Resource.Color.IconBackground), PorterDuff.Mode.SrcAtop);
             viewHolder.Inner.Background.SetColorFilter(AppUtils.GetColor(Resource.Color.IconColor), PorterDuff.Mode.SrcAtop);
 
-            // With no logo URL, Picasso is not called, so a recycled row can keep the previous
-            // row's logo.
+            // With no logo URL the icon is cleared, so a recycled row shows no previous row's
+            // logo.
             if (!string.IsNullOrEmpty(logoUrl))
             {
                 Picasso.With(context).Load(logoUrl).Fit().CenterInside().Into(viewHolder.Icon);
+            }
+            else
+            {
+                Picasso.With(context).Load((string)null).Into(viewHolder.Icon);
             }
 
             // Even rows get a very faint black tint (alpha 0x05), odd rows stay transparent,

@@ -53,7 +53,7 @@ namespace SybeDex
                         items.Add(new DefaultItem { Title = "teams_favorieten".Translate(), Color = SybeDex.Color });
                     }
 
-                    Activity.RunOnUiThread(() =>
+                    Activity?.RunOnUiThread(() =>
                     {
                         adapter = new DefaultAdapter(Activity, items);
 
@@ -67,7 +67,7 @@ namespace SybeDex
 
                 result.OnError((AggregateException a) =>
                 {
-                    Activity.RunOnUiThread(() =>
+                    Activity?.RunOnUiThread(() =>
                     {
                         loader.Visibility = ViewStates.Gone;
                     });
@@ -75,7 +75,7 @@ namespace SybeDex
 
                 result.OnError((AggregateException a) =>
                 {
-                    Activity.RunOnUiThread(() =>
+                    Activity?.RunOnUiThread(() =>
                     {
                         loader.Visibility = ViewStates.Gone;
                     });
@@ -124,7 +124,7 @@ namespace SybeDex
                     if (data.Count > 0 && items != null)
                     {
                         int pos = items.Count;
-                        Activity.RunOnUiThread(() =>
+                        Activity?.RunOnUiThread(() =>
                         {
                             items.Insert(pos, new DefaultItem { Title = "teams_afgelastingen".Translate(), Color = SybeDex.Color });
                             adapter.NotifyDataSetChanged();

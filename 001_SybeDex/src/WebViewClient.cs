@@ -87,8 +87,9 @@ namespace SybeDex
 
         public override void OnPageStarted(WebView view, String url, Android.Graphics.Bitmap favicon)
         {
-            // A dialog is created on each page start and only the most recent one is kept for
-            // dismissal.
+            // A dialog is created on each page start; one still open from an earlier start is
+            // dismissed first, as only the most recent one is kept.
+            preloader?.Dismiss();
             preloader = ProgressDialog.Show(view.Context,"","");
             preloader.Window.SetBackgroundDrawable(new ColorDrawable(Color.Transparent));
             preloader.SetContentView (Resource.Layout.loadingdialog);

@@ -80,8 +80,9 @@ namespace SybeDex
             if (getText.IsMatch(tagName))
             {
                 // Matches both opening and closing tags, attributes included, and keeps the text
-                // between them. For example "<b class=x>Hi</b>" with "b" and "" gives "Hi".
-                Regex replaceStart = new Regex(@"</?" + tagName + @"[^<]*?>",
+                // between them. For example "<b class=x>Hi</b>" with "b" and "" gives "Hi"; a longer
+                // tag name such as "br" is not matched by "b".
+                Regex replaceStart = new Regex(@"</?" + tagName + @"\b[^<]*?>",
                   RegexOptions.IgnoreCase);
 
                 return replaceStart.Replace(input, replaceWith);

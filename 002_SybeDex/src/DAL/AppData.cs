@@ -206,9 +206,8 @@ namespace SybeDex.DAL
             List<Team> vals;
             if (!string.IsNullOrEmpty(categorie))
             {
-                // Case-insensitive match on category; a team with a null Categorie would throw
-                // here.
-                vals = ApiGetTeams().Where(t => t.Categorie.ToLower().Equals(categorie.ToLower())).ToList();
+                // Case-insensitive match on category; a team with no Categorie is left out.
+                vals = ApiGetTeams().Where(t => t.Categorie != null && t.Categorie.ToLower().Equals(categorie.ToLower())).ToList();
             }
             else
             {
@@ -531,7 +530,8 @@ namespace SybeDex.DAL
                 }
             }
         }
-        return list;
+        // A failed fetch with nothing cached gives an empty list, so the filtered lists are empty.
+        return list ?? new List<Match>();
     }
 
     public static AppResult<List<Match>> GetMatchesRecent(bool refresh = false)
@@ -886,7 +886,7 @@ namespace SybeDex.DAL
             List<NewsItem> result = new List<NewsItem>();
 
             //Mediabestanden
-            List<Media> mediabestanden = ApiGetMedia().Where(item => item.MatchId == id).ToList();
+            List<Media> mediabestanden = ApiGetMedia()?.Where(item => item.MatchId == id).ToList();
             if (mediabestanden != null)
             {
                 string uploadTimePrevious = "";
@@ -1018,7 +1018,7 @@ namespace SybeDex.DAL
     {
         return PerformWork(() =>
         {
-            PaginaDWS val = ApiGetPages().Where(p => (p.NewsId == id)).FirstOrDefault();
+            PaginaDWS val = ApiGetPages()?.Where(p => (p.NewsId == id)).FirstOrDefault();
             return val;
         });
     }

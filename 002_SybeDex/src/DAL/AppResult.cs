@@ -121,10 +121,11 @@ namespace SybeDex.DAL
 
 	    public IAppResult<T> OnCancelled(Action<T> action)
 	    {
+	        // A cancelled task has no result to read, so the callback gets the default.
 	        BackgroundTask.ContinueWith(t =>
 	                                        {
-                                                action.ExecuteAndReportErrors(t.Result);
-	                                            return t.Result;
+                                                action.ExecuteAndReportErrors(default(T));
+	                                            return default(T);
 	                                        }, TaskContinuationOptions.OnlyOnCanceled | TaskContinuationOptions.ExecuteSynchronously);
 	        return this;
 	    }

@@ -55,7 +55,7 @@ namespace SybeDex.SAL
             var value = Default.GetAPIItem<Banner>("banners");
             if (value.ResultCode == ResultCode.Succes)
             {
-                if (!String.IsNullOrEmpty(value.Item.ClubId))
+                if (value.Item != null && !String.IsNullOrEmpty(value.Item.ClubId))
                 {
                     return String.Format("http://api.clubdata.example/banner.php?token={0}&clubid={1}&banner={2}&device={3}",
                                     value.Item.Token,
@@ -162,7 +162,8 @@ namespace SybeDex.SAL
                                                            resource + GetSecurityInfo(resource),
                                                            null);
 
-                if (response.Data.ResultCode == ResultCode.SessieVerlopen)
+                // Only a session that was sent is renewed; without one the reply is returned as is.
+                if (response.Data.ResultCode == ResultCode.SessieVerlopen && !string.IsNullOrEmpty(SessionId))
                 {
                     SessionId = "";
                     return GetAPIItem<T>(resource);
@@ -197,7 +198,8 @@ namespace SybeDex.SAL
                                                                     resource + GetSecurityInfo(resource) + parameters,
                                                                     null);
 
-                if (response.Data.ResultCode == ResultCode.SessieVerlopen)
+                // Only a session that was sent is renewed; without one the reply is returned as is.
+                if (response.Data.ResultCode == ResultCode.SessieVerlopen && !string.IsNullOrEmpty(SessionId))
                 {
                     SessionId = "";
                     return GetAPIList<T>(url, resource, parameters, loginrequired);

@@ -52,7 +52,7 @@ namespace SybeDex.SAL
                                 FeedId = FeedId,
                                 Url = items.TryGetElementValue("link"),
                                 FeedSource = _feed.Bronvermelding,
-                                Published = items.Element("pubDate") != null ? DateTime.Parse(items.TryGetElementValue("pubDate")) : (DateTime?)null,
+                                Published = items.Element("pubDate") != null ? ParseDateTime(items.TryGetElementValue("pubDate")) : (DateTime?)null,
                                 Image =
                                     (items.Element("enclosure") != null
                                      && items.Element("enclosure").Attribute("url") != null)

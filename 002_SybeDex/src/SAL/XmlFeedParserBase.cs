@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
@@ -54,6 +55,10 @@ namespace SybeDex.SAL
                 Debug.WriteLine("ERROR parsing XML: " + e);
                 AppData.ReportError("XmlFeedParserBase.Refresh : RSSFeed Error", null, new Dictionary<string, string>() { { "URL", (_url).ToStringSave()}});
             }
+            finally
+            {
+                web.Dispose();
+            }
         }
 
         protected static DateTime ParseDateTime(string date)
@@ -61,9 +66,9 @@ namespace SybeDex.SAL
             //pubDate Mon, 29 Jul 2013 06:59:48 +0000
             string[] parts = date.Split(' ');
             // "Mon, 29 Jul 2013 06:59:48 +0000" keeps "29 Jul 2013 06:59:48", dropping the weekday
-            // and the offset.
+            // and the offset or zone name; the English month names parse under any culture.
             var dateString = String.Join(" ", parts.Skip(1).Take(4).ToArray());
-            return DateTime.Parse(dateString);
+            return DateTime.Parse(dateString, CultureInfo.InvariantCulture);
         }
     }
 }

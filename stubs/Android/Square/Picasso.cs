@@ -44,15 +44,15 @@ namespace Square.Picasso
 
         public RequestCreator CenterInside() => this;
 
-        /// <summary>The view shows the image once it is there; a later request for the same view wins; a failed one leaves the view as it was.</summary>
+        /// <summary>The view shows the image once it is there; a later request for the same view wins; a failed one leaves the view as it was; a null path clears it.</summary>
         public void Into(ImageView target)
         {
             lock (Requests)
                 Requests[target] = this;
             if (_drawable != null || _url == null)
             {
-                if (_drawable != null)
-                    UiThread.Run(() => Show(target, _drawable));
+                // No path: a pending load is cancelled and the view is cleared.
+                UiThread.Run(() => Show(target, _drawable));
                 return;
             }
             lock (Picasso.Cached)
