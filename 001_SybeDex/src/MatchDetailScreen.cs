@@ -326,6 +326,10 @@ namespace SybeDex
         {
             AppUtils.Log("### REQUESTCODE : " + requestCode + " RESULTCODE : " + resultCode + "###");
 
+            // The upload reads and encodes the file off the UI thread; a match that is still
+            // loading, as after a recreation, is fetched first.
+            Action<File, string> upload = (media, type) => Task.Run(() => UploadMedia(match ?? AppData.GetMatch(matchId, clubTeamId, compId).Wait().Result, media, type));
+
 			if (((requestCode == AppConstants.TAKEPHOTO) && (resultCode == Result.Ok)) || ((requestCode == AppConstants.TAKEVIDEO) && (resultCode == Result.Ok)))
 			{
                 // Add the file to the gallery
@@ -334,17 +338,14 @@ namespace SybeDex
                     Console.WriteLine("### VIDEO/IMAGE CAPTURE : " + file.AbsolutePath + " ###");
                     addToGallery(file);
 
-                    // The upload reads and encodes the file off the UI thread; a match that is
-                    // still loading, as after a recreation, is fetched first.
-                    var upload = file;
                     if(requestCode == AppConstants.TAKEVIDEO)
                     {
-                        Task.Run(() => UploadMedia(match ?? AppData.GetMatch(matchId, clubTeamId, compId).Wait().Result, upload, "videos"));
+                        upload(file, "videos");
                     }
 
                     else
                     {
-                        Task.Run(() => UploadMedia(match ?? AppData.GetMatch(matchId, clubTeamId, compId).Wait().Result, upload, "photos"));
+                        upload(file, "photos");
                     }
 
                 }
@@ -367,15 +368,14 @@ namespace SybeDex
                     // the field file.
                     file = new File(AppUtils.GetRealPathFromURI(this, data.Data));
 
-                    var upload = file;
                     if(requestCode == AppConstants.SELECTVIDEO)
                     {
-                        Task.Run(() => UploadMedia(match ?? AppData.GetMatch(matchId, clubTeamId, compId).Wait().Result, upload, "videos"));
+                        upload(file, "videos");
                     }
 
                     else
                     {
-                        Task.Run(() => UploadMedia(match ?? AppData.GetMatch(matchId, clubTeamId, compId).Wait().Result, upload, "photos"));
+                        upload(file, "photos");
                     }
 
 				}
