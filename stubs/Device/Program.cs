@@ -106,7 +106,9 @@ namespace Device
                 output.Flush();
             }
             output.Flush();
-            return Host.Stopped ? 1 : 0;
+            // The app's work still under way ends with it, as when a phone closes an app; Mono could hang waiting for it after Main.
+            Environment.Exit(Host.Stopped ? 1 : 0);
+            return 0;
         }
 
         /// <summary>Does one command; gives back what it prints, if anything.</summary>
