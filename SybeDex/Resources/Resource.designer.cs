@@ -24,7 +24,7 @@ namespace SybeDex
 		{
 			// The code writes four colour ids as numbers; colour is type 0x06 and spare_01..spare_42
 			// (unused) fill the entries so that they land, in name order, on the colours their use points to:
-			// 2131099742 text_gray and 2131099747 xam_orange, refresh colours of BaseMatchPage (MatchScreen.cs);
+			// 2131099742 text_gray and 2131099747 xam_orange, refresh colours of BaseMatchPage (MatchPages.cs);
 			// 2131099743 twentyfive_gray, after the blue greys of MatchMediaPage's refresher;
 			// 2131099744 white, the inner circle of the club-select badge (white in MatchMediaPage's twin).
 			public const int Green = 0x7f060000;
