@@ -6,7 +6,7 @@ using Android.Widget;
 using SybeDex.BL;
 using Square.Picasso;
 using Android.Graphics;
-using Com.Refractored.Components.StickyListHeaders;
+using com.refractored.components.stickylistheaders;
 using Java.Lang;
 using Android.Content;
 using Android.Gms.Analytics;

@@ -1,4 +1,4 @@
-// Part of the Android stand-in: the view libraries the app uses: CircleProgressBar, the sticky-header list (under both namespace spellings the code uses) and LinePageIndicator.
+// Part of the Android stand-in: the view libraries the app uses: CircleProgressBar, the sticky-header list and LinePageIndicator.
 using System.Linq;
 using Android.Content;
 using Android.Util;
@@ -46,13 +46,6 @@ namespace com.refractored.components.stickylistheaders
                 return null;
             return adapter.GetHeaderView(position, null, this);
         }
-    }
-}
-
-namespace Com.Refractored.Components.StickyListHeaders
-{
-    public interface IStickyListHeadersAdapter : com.refractored.components.stickylistheaders.IStickyListHeadersAdapter
-    {
     }
 }
 
