@@ -22,11 +22,6 @@ namespace SybeDex
 
 		public partial class Color
 		{
-			// The code writes four colour ids as numbers; colour is type 0x06 and spare_01..spare_42
-			// (unused) fill the entries so that they land, in name order, on the colours their use points to:
-			// 2131099742 text_gray and 2131099747 xam_orange, refresh colours of BaseMatchPage (MatchPages.cs);
-			// 2131099743 twentyfive_gray, after the blue greys of MatchMediaPage's refresher;
-			// 2131099744 white, the inner circle of the club-select badge (white in MatchMediaPage's twin).
 			public const int Green = 0x7f060000;
 			public const int IconBackground = 0x7f060001;
 			public const int IconColor = 0x7f060002;
@@ -75,61 +70,19 @@ namespace SybeDex
 			public const int sand = 0x7f06002d;
 			public const int sibling_red = 0x7f06002e;
 			public const int slideview_purple = 0x7f06002f;
-			public const int spare_01 = 0x7f060030;
-			public const int spare_02 = 0x7f060031;
-			public const int spare_03 = 0x7f060032;
-			public const int spare_04 = 0x7f060033;
-			public const int spare_05 = 0x7f060034;
-			public const int spare_06 = 0x7f060035;
-			public const int spare_07 = 0x7f060036;
-			public const int spare_08 = 0x7f060037;
-			public const int spare_09 = 0x7f060038;
-			public const int spare_10 = 0x7f060039;
-			public const int spare_11 = 0x7f06003a;
-			public const int spare_12 = 0x7f06003b;
-			public const int spare_13 = 0x7f06003c;
-			public const int spare_14 = 0x7f06003d;
-			public const int spare_15 = 0x7f06003e;
-			public const int spare_16 = 0x7f06003f;
-			public const int spare_17 = 0x7f060040;
-			public const int spare_18 = 0x7f060041;
-			public const int spare_19 = 0x7f060042;
-			public const int spare_20 = 0x7f060043;
-			public const int spare_21 = 0x7f060044;
-			public const int spare_22 = 0x7f060045;
-			public const int spare_23 = 0x7f060046;
-			public const int spare_24 = 0x7f060047;
-			public const int spare_25 = 0x7f060048;
-			public const int spare_26 = 0x7f060049;
-			public const int spare_27 = 0x7f06004a;
-			public const int spare_28 = 0x7f06004b;
-			public const int spare_29 = 0x7f06004c;
-			public const int spare_30 = 0x7f06004d;
-			public const int spare_31 = 0x7f06004e;
-			public const int spare_32 = 0x7f06004f;
-			public const int spare_33 = 0x7f060050;
-			public const int spare_34 = 0x7f060051;
-			public const int spare_35 = 0x7f060052;
-			public const int spare_36 = 0x7f060053;
-			public const int spare_37 = 0x7f060054;
-			public const int spare_38 = 0x7f060055;
-			public const int spare_39 = 0x7f060056;
-			public const int spare_40 = 0x7f060057;
-			public const int spare_41 = 0x7f060058;
-			public const int spare_42 = 0x7f060059;
-			public const int swipe = 0x7f06005a;
-			public const int swipe2 = 0x7f06005b;
-			public const int swipe3 = 0x7f06005c;
-			public const int swipe4 = 0x7f06005d;
-			public const int text_gray = 0x7f06005e;
-			public const int twentyfive_gray = 0x7f06005f;
-			public const int white = 0x7f060060;
-			public const int xam_dark_blue = 0x7f060061;
-			public const int xam_green = 0x7f060062;
-			public const int xam_orange = 0x7f060063;
-			public const int xam_purple = 0x7f060064;
-			public const int xam_red = 0x7f060065;
-			public const int yellow = 0x7f060066;
+			public const int swipe = 0x7f060030;
+			public const int swipe2 = 0x7f060031;
+			public const int swipe3 = 0x7f060032;
+			public const int swipe4 = 0x7f060033;
+			public const int text_gray = 0x7f060034;
+			public const int twentyfive_gray = 0x7f060035;
+			public const int white = 0x7f060036;
+			public const int xam_dark_blue = 0x7f060037;
+			public const int xam_green = 0x7f060038;
+			public const int xam_orange = 0x7f060039;
+			public const int xam_purple = 0x7f06003a;
+			public const int xam_red = 0x7f06003b;
+			public const int yellow = 0x7f06003c;
 			private Color() { }
 		}
 

@@ -28,7 +28,7 @@ namespace SybeDex
             {
                 if (request.Url.ToString().StartsWith("http://",StringComparison.OrdinalIgnoreCase) || request.Url.ToString().StartsWith("https://",StringComparison.OrdinalIgnoreCase))
                 {
-                    view.Context.StartActivity(new Intent("android.intent.action.VIEW",
+                    view.Context.StartActivity(new Intent(Intent.ActionView,
                         Android.Net.Uri.Parse(request.Url.ToString())));
                     return true;
                 }

@@ -55,7 +55,7 @@ namespace SybeDex
 
 			// The layout is measured first so the spinner can be drawn before the layout pass.
 			context.RunOnUiThread(() => {
-				FeedRefresher.Measure(0, 0);
+				FeedRefresher.Measure(View.MeasureSpec.Unspecified, View.MeasureSpec.Unspecified);
 				FeedRefresher.Refreshing = true;
 			});
 

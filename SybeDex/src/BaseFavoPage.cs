@@ -49,7 +49,7 @@ namespace SybeDex
 			// indicator show before the layout pass has run.
 			var refreshActivity = context; 
 			refreshActivity.RunOnUiThread(new Action(delegate {
-				FeedRefresher.Measure(0,0);
+				FeedRefresher.Measure(View.MeasureSpec.Unspecified,View.MeasureSpec.Unspecified);
 				FeedRefresher.Refreshing = true;
 			}));
 

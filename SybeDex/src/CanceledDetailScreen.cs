@@ -69,7 +69,7 @@ namespace SybeDex
 			// The layout is measured first so the spinner can show while the initial load runs.
 			RunOnUiThread(() =>
 			{
-				FeedRefresher.Measure(0, 0);
+				FeedRefresher.Measure(View.MeasureSpec.Unspecified, View.MeasureSpec.Unspecified);
 				FeedRefresher.Refreshing = true;
 			});
 			FeedRefresher.Refresh += HandleRefresh;

@@ -70,7 +70,7 @@ namespace SybeDex
 			holder.Title.Text = items[position].Name;
 			holder.Title.SetTypeface(SybeDex.Medium, TypefaceStyle.Normal);
 			holder.IconBackground.Background.SetColorFilter (AppUtils.GetColor(Resource.Color.body_text_1), PorterDuff.Mode.SrcAtop);
-			holder.Inner.Background.SetColorFilter (AppUtils.GetColor(2131099744), PorterDuff.Mode.SrcAtop);
+			holder.Inner.Background.SetColorFilter (AppUtils.GetColor(Resource.Color.white), PorterDuff.Mode.SrcAtop);
             
             // A row with no logo is cleared, so a recycled view shows no other club's logo.
             if (!string.IsNullOrEmpty(items[position].Logo))

@@ -128,7 +128,7 @@ namespace SybeDex
             Console.WriteLine("## GETTING FEED ... ##");
             // The layout is measured before Refreshing is set to true, so the refresh spinner is
             // drawn when it is set before the first layout pass.
-            this.feedRefresher.Measure(0, 0);
+            this.feedRefresher.Measure(View.MeasureSpec.Unspecified, View.MeasureSpec.Unspecified);
             feedRefresher.Refreshing = true;
             // Called directly, with a null EventArgs, so the first load uses the same path as
             // pull-to-refresh.

@@ -87,7 +87,7 @@ namespace SybeDex
 
 			// Measures the refresher before the first refresh so its spinner can be drawn while
 			// the view is still being created.
-			feedRefresher.Measure(0, 0);
+			feedRefresher.Measure(View.MeasureSpec.Unspecified, View.MeasureSpec.Unspecified);
 			// Starts the first load as if the user had pulled to refresh; the loader stays visible
 			// until the score strip settles.
 			this.HandleFeedRefresh(feedRefresher, null);

@@ -46,7 +46,7 @@ namespace SybeDex
 
 			// A transparent background lets the screen colour show through; software layers are
 			// needed for that transparency to draw on some devices.
-			htmlView.SetBackgroundColor(new Android.Graphics.Color(0, 0, 0, 0));
+			htmlView.SetBackgroundColor(Android.Graphics.Color.Transparent);
 			htmlView.SetLayerType(LayerType.Software, null);
 
 			htmlView.Settings.CacheMode = CacheModes.NoCache;

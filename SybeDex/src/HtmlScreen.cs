@@ -45,7 +45,7 @@ namespace SybeDex
             browser.SetWebViewClient(new BrowserWebViewClient());
             browser.Settings.JavaScriptEnabled = true;
             // Transparent background lets the screen behind show through the page.
-            browser.SetBackgroundColor(new Color(0,0,0,0));
+            browser.SetBackgroundColor(Color.Transparent);
             browser.SetLayerType(LayerType.Software, null);
 
             browser.Settings.CacheMode = Android.Webkit.CacheModes.NoCache;
@@ -72,7 +72,7 @@ namespace SybeDex
             {
                 if (url.StartsWith("http://",StringComparison.OrdinalIgnoreCase) || url.StartsWith("https://",StringComparison.OrdinalIgnoreCase))
                 {
-                    view.Context.StartActivity(new Intent("android.intent.action.VIEW",
+                    view.Context.StartActivity(new Intent(Intent.ActionView,
                                                           Android.Net.Uri.Parse(url)));
                     return true;
                 }

@@ -127,7 +127,7 @@ namespace SybeDex
 			banner.Settings.UseWideViewPort = true;
 			banner.Settings.SetLayoutAlgorithm (WebSettings.LayoutAlgorithm.SingleColumn);
 			// Transparent background, so the header shows through around the banner content.
-			banner.SetBackgroundColor (new Color (0, 0, 0, 0));
+			banner.SetBackgroundColor (Color.Transparent);
 			banner.Visibility = ViewStates.Gone;
 
 			if (AppData.Config != null && !String.IsNullOrEmpty(AppData.Config.Logo)) {
@@ -670,7 +670,7 @@ namespace SybeDex
 			banner.Settings.SetRenderPriority(WebSettings.RenderPriority.High);
 			banner.Settings.SetLayoutAlgorithm (WebSettings.LayoutAlgorithm.SingleColumn);
 			banner.Settings.JavaScriptEnabled = true;
-			banner.SetBackgroundColor (new Color (0, 0, 0, 0));
+			banner.SetBackgroundColor (Color.Transparent);
 			banner.Visibility = ViewStates.Gone;
 		}
 

@@ -54,7 +54,7 @@ namespace SybeDex
 			}
 
 			feedRefresher = FindViewById<ScrollChildSwipeRefreshLayout> (Resource.Id.feedRefresher);
-			feedRefresher.SetColorSchemeColors(Color.ParseColor(SybeDex.Color), AppUtils.GetColor(Resource.Color.material_blue_grey_50), AppUtils.GetColor(Resource.Color.material_blue_grey_60), AppUtils.GetColor(Resource.Color.material_blue_grey_70), AppUtils.GetColor(2131099743));
+			feedRefresher.SetColorSchemeColors(Color.ParseColor(SybeDex.Color), AppUtils.GetColor(Resource.Color.material_blue_grey_50), AppUtils.GetColor(Resource.Color.material_blue_grey_60), AppUtils.GetColor(Resource.Color.material_blue_grey_70), AppUtils.GetColor(Resource.Color.twentyfive_gray));
 			feedRefresher.Refresh += HandleRefresh;
 
 			// No data

@@ -42,10 +42,10 @@ namespace SybeDex
 		}
 			
 		/// <summary>
-		/// Returning -2 (POSITION_NONE) makes the pager rebuild pages after a data change.
+		/// Returning PositionNone makes the pager rebuild pages after a data change.
 		/// </summary>
 		public override int GetItemPosition (Java.Lang.Object objectValue)
-		{ return -2; }
+		{ return PositionNone; }
 		
 		public override bool IsViewFromObject(View view, Java.Lang.Object objectValue)
 		{ return view == objectValue; }

@@ -666,7 +666,7 @@ namespace SybeDex
             inflater.Inflate(Resource.Layout.BaseMemberPage, this);
 
             this.FeedRefresher = FindViewById<ScrollChildSwipeRefreshLayout>(Resource.Id.WorkBucketsRetry);
-            this.FeedRefresher.SetColorSchemeColors(new int[] { Color.ParseColor(SybeDex.Color), AppUtils.GetColor(2131099747), AppUtils.GetColor(Resource.Color.RefreshColor), AppUtils.GetColor(2131099742), AppUtils.GetColor(Resource.Color.MapButtonColor) });
+            this.FeedRefresher.SetColorSchemeColors(new int[] { Color.ParseColor(SybeDex.Color), AppUtils.GetColor(Resource.Color.xam_orange), AppUtils.GetColor(Resource.Color.RefreshColor), AppUtils.GetColor(Resource.Color.text_gray), AppUtils.GetColor(Resource.Color.MapButtonColor) });
 
             Activity activity = context;
             // Measures before setting Refreshing so the spinner shows on the first load; without a

@@ -124,7 +124,7 @@ namespace SybeDex
         bool hasPermissions(string[] allPermissions)
         {
             // Below API 23, permissions are granted at install, so this counts as granted.
-            if ((int)Build.VERSION.SdkInt >= 23 && permissions != null)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.M && permissions != null)
             {
                 foreach (string permission in allPermissions)
                 {
@@ -145,7 +145,7 @@ namespace SybeDex
         /// </summary>
         public override void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Android.Content.PM.Permission[] grantResults)
         {
-            if ((int)Build.VERSION.SdkInt >= 23)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
             {
                 base.OnRequestPermissionsResult(requestCode, permissions, grantResults);
 

@@ -37,7 +37,7 @@ namespace SybeDex
             mWebView.SetWebViewClient(new BrowserWebViewClient());
 			mWebView.Settings.JavaScriptEnabled = true;
 
-			mWebView.SetBackgroundColor (new global::Android.Graphics.Color (0, 0, 0, 0));
+			mWebView.SetBackgroundColor (global::Android.Graphics.Color.Transparent);
 			mWebView.SetLayerType (Android.Views.LayerType.Software, null);
 			mWebView.Settings.CacheMode = CacheModes.NoCache;
 			mWebView.SetInitialScale (1);

@@ -496,7 +496,7 @@ namespace SybeDex
 			webview.Settings.JavaScriptEnabled = true;
 			// A fully transparent background lets the screen's own background show behind the
 			// HTML.
-			webview.SetBackgroundColor(new Android.Graphics.Color(0, 0, 0, 0));
+			webview.SetBackgroundColor(Android.Graphics.Color.Transparent);
 			// With a null base URL the HTML carries no origin of its own, so relative links and
 			// resources in it are not resolved against any site.
 			webview.LoadDataWithBaseURL(null, htmlCode, "text/html", "utf-8", null);

@@ -38,10 +38,10 @@ namespace SybeDex
 		}
 		
 		/// <summary>
-		/// -2 is POSITION_NONE, so pages are recreated on NotifyDataSetChanged.
+		/// PositionNone makes the pager recreate pages on NotifyDataSetChanged.
 		/// </summary>
 		public override int GetItemPosition (Java.Lang.Object @object)
-		{ return -2; }
+		{ return PositionNone; }
 		
 		public override bool IsViewFromObject(View view, Java.Lang.Object @object)
 		{ return view == @object; }

@@ -114,10 +114,9 @@ namespace SybeDex
 						rightMenu.Visibility = ViewStates.Visible;
 						if (!rightMenuOut)
 						{
-							// The closed case uses a literal 80 that matches maxX. dif is never
-							// positive after the clamp, so this tests for a drag more than 80
-							// pixels to the left.
-							if (dif < -80)
+							// dif is never positive after the clamp, so this tests for a drag
+							// more than maxX pixels to the left.
+							if (dif < -maxX)
 							{
 								showRightMenu(true);
 							}
