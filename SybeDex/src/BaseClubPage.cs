@@ -47,11 +47,11 @@ namespace SybeDex
 
 			FeedRefresher = FindViewById<ScrollChildSwipeRefreshLayout>(Resource.Id.feedRefresher);
 			FeedRefresher.SetColorSchemeColors(new int[] {
-				(int)Color.ParseColor (SybeDex.Color),
-				(int)AppUtils.GetColor(Resource.Color.blue), 
-				(int)AppUtils.GetColor(Resource.Color.green), 
-				(int)AppUtils.GetColor(Resource.Color.red), 
-				(int)AppUtils.GetColor(Resource.Color.yellow)});
+				Color.ParseColor (SybeDex.Color),
+				AppUtils.GetColor(Resource.Color.blue), 
+				AppUtils.GetColor(Resource.Color.green), 
+				AppUtils.GetColor(Resource.Color.red), 
+				AppUtils.GetColor(Resource.Color.yellow)});
 
 			// The layout is measured first so the spinner can be drawn before the layout pass.
 			context.RunOnUiThread(() => {

@@ -47,8 +47,7 @@ namespace SybeDex
 
 			// Turning the spinner on is posted to the UI thread; measuring first lets the
 			// indicator show before the layout pass has run.
-			var refreshActivity = context; 
-			refreshActivity.RunOnUiThread(new Action(delegate {
+			context.RunOnUiThread(new Action(delegate {
 				FeedRefresher.Measure(View.MeasureSpec.Unspecified,View.MeasureSpec.Unspecified);
 				FeedRefresher.Refreshing = true;
 			}));

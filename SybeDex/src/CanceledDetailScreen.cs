@@ -177,8 +177,8 @@ namespace SybeDex
 							// The handler is removed before it is added so that repeated refreshes
 							// leave exactly one subscription and a tap opens one detail screen,
 							// not one per refresh.
-							List.ItemClick -= new EventHandler<Android.Widget.AdapterView.ItemClickEventArgs>(showMatch);
-							List.ItemClick += new EventHandler<Android.Widget.AdapterView.ItemClickEventArgs>(showMatch);
+							List.ItemClick -= showMatch;
+							List.ItemClick += showMatch;
 							List.Adapter = adapter;
 							ToggleData(true);
 

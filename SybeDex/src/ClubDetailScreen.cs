@@ -49,7 +49,7 @@ namespace SybeDex
 
 			// The tab text size is converted from 10 dp so it scales with screen density.
 			indicator.TabTextSize = AppUtils.DpToPx (10);
-			indicator.IndicatorColor = (int)Color.ParseColor (SybeDex.Color);
+			indicator.IndicatorColor = Color.ParseColor (SybeDex.Color);
 			indicator.ShouldExpand = true;
 			indicator.SetTypeface (SybeDex.Bold, TypefaceStyle.Normal);
 

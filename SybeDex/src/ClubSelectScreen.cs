@@ -46,10 +46,10 @@ namespace SybeDex
             //loader
             loader = FindViewById<Lsjwzh.Widget.MaterialLoadingProgressBar.CircleProgressBar>(Resource.Id.club_select_loader);
             loader.SetColorSchemeColors(new int[] {
-                (int)AppUtils.GetColor(Resource.Color.twentyfive_gray),
-                (int)AppUtils.GetColor(Resource.Color.sibling_red),
-                (int)AppUtils.GetColor(Resource.Color.ondeck_yellow),
-                (int)AppUtils.GetColor(Resource.Color.slideview_purple)
+                AppUtils.GetColor(Resource.Color.twentyfive_gray),
+                AppUtils.GetColor(Resource.Color.sibling_red),
+                AppUtils.GetColor(Resource.Color.ondeck_yellow),
+                AppUtils.GetColor(Resource.Color.slideview_purple)
             });
 
             loader.Visibility = ViewStates.Visible;

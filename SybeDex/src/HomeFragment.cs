@@ -171,7 +171,7 @@ namespace SybeDex
 		private void onFeedItemClick(object sender, AdapterView.ItemClickEventArgs e) {
 			// The item is taken from the adapter whose rows were tapped, not from items, which a
 			// refresh may already have replaced.
-			NewsItem tmp = (NewsItem)adapter[e.Position];
+			NewsItem tmp = adapter[e.Position];
 
 			// For example a date of 3 March gives "03 MAR" under the invariant culture; other
 			// cultures give their own month abbreviation.

@@ -232,9 +232,7 @@ namespace SybeDex
 				}
 			}
 
-			ScreenType type = item.Type;
-
-			switch (type) {
+			switch (item.Type) {
 			case ScreenType.Home:
 				switchFragment (item.Type, new HomeFragment ());
 				break;
@@ -725,7 +723,7 @@ namespace SybeDex
 			favoPagerAdapter = new FavoPagerAdapter (this, favoTabItems);
 			favoPager.Adapter = favoPagerAdapter;
 			favoIndicator.SetViewPager (favoPager);
-			favoPager.PageSelected += new EventHandler<ViewPager.PageSelectedEventArgs> (onPageSelected);
+			favoPager.PageSelected += onPageSelected;
 		}
 
 		private void setTeams(){

@@ -61,8 +61,7 @@ namespace SybeDex
 
             else
             {
-                Bundle newInstanceState = new Bundle();	
-                bundle = newInstanceState;
+                bundle = new Bundle();
             }
 
             Console.WriteLine("### MATCH DETAIL INIT BUNDLE : " + savedInstanceState);
@@ -112,7 +111,7 @@ namespace SybeDex
 
             indicator.SetBackgroundColor (Color.ParseColor("#444444"));
             indicator.TabTextSize = AppUtils.DpToPx(10);
-            indicator.IndicatorColor = (Int32)Color.ParseColor (SybeDex.Color);
+            indicator.IndicatorColor = Color.ParseColor (SybeDex.Color);
             indicator.ShouldExpand = true;
             indicator.SetTypeface (SybeDex.Bold, TypefaceStyle.Normal);	
 
@@ -212,8 +211,8 @@ namespace SybeDex
         private void selectPhoto()
         {
             var intent = new Intent("android.intent.extra.album");
-            intent.SetType(("image/*"));
-            intent.SetAction((Intent.ActionGetContent));
+            intent.SetType("image/*");
+            intent.SetAction(Intent.ActionGetContent);
 
             StartActivityForResult(Intent.CreateChooser(intent, "Kies uit galerie..."), AppConstants.SELECTPHOTO);
         }
@@ -221,8 +220,8 @@ namespace SybeDex
 		private void selectVideo()
 		{
 			var intent = new Intent("android.intent.extra.album");
-			intent.SetType(("video/*"));
-			intent.SetAction((Intent.ActionGetContent));
+			intent.SetType("video/*");
+			intent.SetAction(Intent.ActionGetContent);
 
 			StartActivityForResult(Intent.CreateChooser(intent, "Kies uit galerie..."), AppConstants.SELECTVIDEO);
 		}

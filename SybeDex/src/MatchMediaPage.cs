@@ -132,7 +132,7 @@ namespace SybeDex
 							if (data.Count > 0) {
 								items = data;
 								adapter = new FeedAdapter (ParentActivity, items);
-								List.Adapter = (adapter);
+								List.Adapter = adapter;
 								adapter.NotifyDataSetChanged ();
 								ToggleData (true);	
 							}

@@ -668,10 +668,9 @@ namespace SybeDex
             this.FeedRefresher = FindViewById<ScrollChildSwipeRefreshLayout>(Resource.Id.WorkBucketsRetry);
             this.FeedRefresher.SetColorSchemeColors(new int[] { Color.ParseColor(SybeDex.Color), AppUtils.GetColor(Resource.Color.xam_orange), AppUtils.GetColor(Resource.Color.RefreshColor), AppUtils.GetColor(Resource.Color.text_gray), AppUtils.GetColor(Resource.Color.MapButtonColor) });
 
-            Activity activity = context;
             // Measures before setting Refreshing so the spinner shows on the first load; without a
             // measured size it may not appear.
-            activity.RunOnUiThread(() =>
+            context.RunOnUiThread(() =>
             {
                 this.FeedRefresher.Measure(View.MeasureSpec.Unspecified,View.MeasureSpec.Unspecified);
                 this.FeedRefresher.Refreshing = true;

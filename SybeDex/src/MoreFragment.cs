@@ -84,7 +84,7 @@ namespace SybeDex
 
 			adapter = new DefaultAdapter(this.Activity, items);
 			list.Adapter = adapter;
-			list.ItemClick += new EventHandler<AdapterView.ItemClickEventArgs>(this.onItemClick);
+			list.ItemClick += this.onItemClick;
 
 			this.loader.Visibility = ViewStates.Gone;
 

@@ -67,7 +67,7 @@ namespace SybeDex
 							list.Adapter = adapter;
 							// The click handler is attached only when data arrives, so rows cannot
 							// be tapped before items is filled.
-							list.ItemClick += new EventHandler<AdapterView.ItemClickEventArgs>(this.onItemClick);
+							list.ItemClick += this.onItemClick;
 							this.loader.Visibility = ViewStates.Gone;
 						});
 					} else {

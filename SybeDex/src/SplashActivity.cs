@@ -54,7 +54,7 @@ namespace SybeDex
 
             logo = FindViewById<ImageView>(Resource.Id.splash_logo);
             loader = FindViewById<CircleProgressBar>(Resource.Id.circleprogressbar);
-            loader.SetColorSchemeColors(Convert.ToInt32(AppUtils.GetColor(Resource.Color.loading_blue)), Convert.ToInt32(AppUtils.GetColor(Resource.Color.loading_red)), Convert.ToInt32(AppUtils.GetColor(Resource.Color.loading_yellow)), Convert.ToInt32(AppUtils.GetColor(Resource.Color.loading_green)));
+            loader.SetColorSchemeColors(AppUtils.GetColor(Resource.Color.loading_blue), AppUtils.GetColor(Resource.Color.loading_red), AppUtils.GetColor(Resource.Color.loading_yellow), AppUtils.GetColor(Resource.Color.loading_green));
             loader.Visibility = ViewStates.Visible;
 
             logoView = FindViewById<RelativeLayout>(Resource.Id.logoview);

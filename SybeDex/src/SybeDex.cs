@@ -69,7 +69,7 @@ namespace SybeDex
             global::System.Console.WriteLine("### UPDATE DATA ###");
 
             // Uses the stored club code, or an empty string when none is saved.
-            bool isSuccess = await global::SybeDex.BL.Managers.UpdateManager.Update(AppUtils.LoadSetting(AppConstants.CLUBCODE, string.Empty), false);
+            await global::SybeDex.BL.Managers.UpdateManager.Update(AppUtils.LoadSetting(AppConstants.CLUBCODE, string.Empty), false);
         }
 	}
 }

@@ -81,7 +81,7 @@ namespace SybeDex
             indicator = FindViewById<PagerSlidingTabStrip>(Resource.Id.indicator);
             indicator.SetBackgroundColor(Android.Graphics.Color.ParseColor("#444444"));
             indicator.TabTextSize = 10.DpToPx();
-			indicator.IndicatorColor = (int)Color.ParseColor(SybeDex.Color);
+			indicator.IndicatorColor = Color.ParseColor(SybeDex.Color);
             indicator.ShouldExpand = true;
             indicator.SetTypeface(SybeDex.Bold, TypefaceStyle.Normal); 
             this.noData = (LinearLayout)FindViewById(Resource.Id.thereIsNoData);

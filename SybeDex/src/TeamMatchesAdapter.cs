@@ -159,7 +159,7 @@ namespace SybeDex
 
 			for (int i = 0; i < list.Count; i++)
 			{
-				distinctGroupingCharacters [i] = (int)list [i];
+				distinctGroupingCharacters [i] = list [i];
 			}
 
 			return distinctGroupingCharacters;

@@ -50,7 +50,7 @@ namespace SybeDex
 		/// The modulo keeps the title index inside the list for any position.
 		/// </summary>
 		public override ICharSequence GetPageTitleFormatted(int position)
-		{ return new Java.Lang.String(items[position % items.Count].Title .ToUpper()) as ICharSequence; }
+		{ return new Java.Lang.String(items[position % items.Count].Title .ToUpper()); }
 
 		public override Java.Lang.Object InstantiateItem (ViewGroup container, int position)
 		{

@@ -105,8 +105,8 @@ namespace SybeDex
             list = view.FindViewById<ListView>(Resource.Id.list_key);
             loader = view.FindViewById<CircleProgressBar>(Resource.Id.progressBar1);
             loader.SetColorSchemeColors(new int[] {
-                (int)Color.ParseColor(SybeDex.Color), (int)AppUtils.GetColor(Resource.Color.material_blue_grey_800), (int)AppUtils.GetColor(Resource.Color.material_blue_grey_500),
-                (int)AppUtils.GetColor(Resource.Color.material_red_900), (int)AppUtils.GetColor(Resource.Color.material_red_500)
+                Color.ParseColor(SybeDex.Color), AppUtils.GetColor(Resource.Color.material_blue_grey_800), AppUtils.GetColor(Resource.Color.material_blue_grey_500),
+                AppUtils.GetColor(Resource.Color.material_red_900), AppUtils.GetColor(Resource.Color.material_red_500)
             });
 
             list.ItemClick += onItemClick;

@@ -48,7 +48,7 @@ namespace SybeDex
             list.ItemClick += onItemClick;
 
             loader = FindViewById<CircleProgressBar>(Resource.Id.circleprogressbar);
-            loader.SetColorSchemeColors(Convert.ToInt32(Color.ParseColor(SybeDex.Color)), Convert.ToInt32(AppUtils.GetColor(Resource.Color.loading_blue)), Convert.ToInt32(AppUtils.GetColor(Resource.Color.loading_red)), Convert.ToInt32(AppUtils.GetColor(Resource.Color.loading_yellow)), Convert.ToInt32(AppUtils.GetColor(Resource.Color.loading_green)));
+            loader.SetColorSchemeColors(Color.ParseColor(SybeDex.Color), AppUtils.GetColor(Resource.Color.loading_blue), AppUtils.GetColor(Resource.Color.loading_red), AppUtils.GetColor(Resource.Color.loading_yellow), AppUtils.GetColor(Resource.Color.loading_green));
             loader.Visibility = ViewStates.Visible;
 
             items = new List<Team>();

@@ -176,8 +176,7 @@ namespace SybeDex.DAL
     {
         return PerformWork(() =>
         {
-            Team val = ApiGetTeams().Where(item => (item.TeamId == teamid)).FirstOrDefault();
-            return val;
+            return ApiGetTeams().Where(item => (item.TeamId == teamid)).FirstOrDefault();
         });
     }
 
@@ -185,8 +184,7 @@ namespace SybeDex.DAL
     {
         return PerformWork(() =>
         {
-            List<string> vals = ApiGetTeams().Where(item => (item.Categorie != null)).Select(item => item.Categorie).Distinct().ToList();
-            return vals;
+            return ApiGetTeams().Where(item => (item.Categorie != null)).Select(item => item.Categorie).Distinct().ToList();
         });
     }
 
@@ -194,8 +192,7 @@ namespace SybeDex.DAL
     {
         return PerformWork(() =>
         {
-            List<Team> vals = ApiGetTeams().Where(t => t.IsFavorite).ToList();
-            return vals;
+            return ApiGetTeams().Where(t => t.IsFavorite).ToList();
         });
     }
 
@@ -507,10 +504,9 @@ namespace SybeDex.DAL
     static List<Competitie> ApiGetCompetities()
     {
         ApiParserDWS.ListResponse<Competitie> result = ApiParserDWS.Default.GetAPIList<Competitie>(true);
-        List<Competitie> list = (result.ResultCode == ApiParserDWS.ResultCode.Succes)
+        return (result.ResultCode == ApiParserDWS.ResultCode.Succes)
             ? result.List
             : new List<Competitie>();
-        return list;
     }
 
     static List<Match> ApiGetMatchesRecent(bool refresh = false)
@@ -569,8 +565,7 @@ namespace SybeDex.DAL
     {
         // "AFG" marks a cancelled match; only cancellations from the last 24 hours onward are
         // kept.
-        List<Match> list = ApiGetMatchesRecent(refresh).Where(item => item.Exception == "AFG" && item.Date > DateTime.Now.AddDays(-1)).ToList();
-        return list;
+        return ApiGetMatchesRecent(refresh).Where(item => item.Exception == "AFG" && item.Date > DateTime.Now.AddDays(-1)).ToList();
     }
 
     public static AppResult<List<Match>> GetMatchesCanceled(bool refresh)
@@ -587,8 +582,7 @@ namespace SybeDex.DAL
         {
             // Home list: favourites first, then by state, then newest first, capped at three
             // matches.
-            List<Match> vals = ApiGetMatchesRecent(refresh).OrderByDescending(item => item.IsFavorite).ThenBy(item => item.State).ThenByDescending(item => item.Date).Take(3).ToList();
-            return vals;
+            return ApiGetMatchesRecent(refresh).OrderByDescending(item => item.IsFavorite).ThenBy(item => item.State).ThenByDescending(item => item.Date).Take(3).ToList();
         });
     }
     #endregion
@@ -979,10 +973,9 @@ namespace SybeDex.DAL
 
     public static List<Sponsor> GetSponsors()
     {
-        List<Sponsor> vals = (Config != null) 
+        return (Config != null) 
             ? Config.Appsponsors 
             : new List<Sponsor>();
-        return vals;
     }
 
     static List<PaginaDWS> ApiGetPages()
@@ -1018,8 +1011,7 @@ namespace SybeDex.DAL
     {
         return PerformWork(() =>
         {
-            PaginaDWS val = ApiGetPages()?.Where(p => (p.NewsId == id)).FirstOrDefault();
-            return val;
+            return ApiGetPages()?.Where(p => (p.NewsId == id)).FirstOrDefault();
         });
     }
 

@@ -17,7 +17,7 @@ namespace SybeDex.RestClient
     public RestResponse FromByteArray(byte[] data, DataFormat responseFormat)
     {
       StringData = System.Text.Encoding.UTF8.GetString(data);
-      Debug.WriteLine((object)("RESPONSE=" + StringData));
+      Debug.WriteLine("RESPONSE=" + StringData);
       return this;
     }
 

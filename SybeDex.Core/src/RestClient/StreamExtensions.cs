@@ -25,8 +25,7 @@ namespace SybeDex.RestClient
         // Trims to the bytes read, so an empty body decodes to an empty string.
         Array.Resize<byte>(ref bytes, index);
       }
-      string str = System.Text.Encoding.UTF8.GetString(bytes);
-      return str;
+      return System.Text.Encoding.UTF8.GetString(bytes);
     }
   }
 }

@@ -11,8 +11,8 @@ namespace SybeDex.DAL.Data
 		/// </summary>
 		public MatchStatistics()
 		{
-			ThuisTeam = new MatchStatistics.TeamStatistic();
-			UitTeam = new MatchStatistics.TeamStatistic();
+			ThuisTeam = new TeamStatistic();
+			UitTeam = new TeamStatistic();
 		}
 
 		public TeamStatistic ThuisTeam
