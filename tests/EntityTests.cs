@@ -148,7 +148,7 @@ namespace SybeDex.Tests
             File.WriteAllText(file, "\uFEFF <?xml version=\"1.0\"?><rss><channel><item><title>Een</title><description>&lt;p&gt;tekst&lt;/p&gt;</description><link>http://x.example/1</link>"
                 + "<pubDate>Mon, 02 Mar 2026 10:00:00 +0000</pubDate><enclosure url=\"http://x.example/1.jpg\" /></item><item><title>Twee</title></item>"
                 + "<item><title>Drie</title><pubDate>Tue, 03 Mar 2026 09:30:00 EST</pubDate></item></channel></rss>");
-            var parser = new RSSParser<RSSEntry>(new RSSFeed { Bron = new Uri(file).AbsoluteUri, Bronvermelding = "Clubblad" });
+            var parser = new RSSParser(new RSSFeed { Bron = new Uri(file).AbsoluteUri, Bronvermelding = "Clubblad" });
 
             // on a Dutch phone, whose month names differ
             var culture = System.Threading.Thread.CurrentThread.CurrentCulture;

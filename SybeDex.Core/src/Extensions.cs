@@ -71,21 +71,21 @@ namespace SybeDex
 
         public static string RemoveHtmlTagButLeaveContent(this string input, string tagName,string replaceWith)
         {
-            Regex getText = new Regex(@"^\w+$",
+            Regex tagNamePattern = new Regex(@"^\w+$",
                   RegexOptions.IgnoreCase |
                   RegexOptions.Compiled);
 
             // Only plain word-character tag names are accepted, so nothing from tagName can act as
             // a regex metacharacter in the pattern built below.
-            if (getText.IsMatch(tagName))
+            if (tagNamePattern.IsMatch(tagName))
             {
                 // Matches both opening and closing tags, attributes included, and keeps the text
                 // between them. For example "<b class=x>Hi</b>" with "b" and "" gives "Hi"; a longer
                 // tag name such as "br" is not matched by "b".
-                Regex replaceStart = new Regex(@"</?" + tagName + @"\b[^<]*?>",
+                Regex tagPattern = new Regex(@"</?" + tagName + @"\b[^<]*?>",
                   RegexOptions.IgnoreCase);
 
-                return replaceStart.Replace(input, replaceWith);
+                return tagPattern.Replace(input, replaceWith);
             }
             else
                 return input;

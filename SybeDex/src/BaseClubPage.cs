@@ -157,12 +157,12 @@ namespace SybeDex
 			// A tap before the first successful load is ignored.
 			if (adapter != null)
 			{
-				var element = adapter[e.Position];
+				var match = adapter[e.Position];
 				var intent = new Intent(ParentActivity, typeof(MatchDetailScreen));
 				// MatchDetailScreen receives these three extras by key.
-				intent.PutExtra("matchId", element.MatchId);
-				intent.PutExtra("clubTeamId", element.ClubTeamId);
-				intent.PutExtra("compId", element.CompId);
+				intent.PutExtra("matchId", match.MatchId);
+				intent.PutExtra("clubTeamId", match.ClubTeamId);
+				intent.PutExtra("compId", match.CompId);
 				ParentActivity.StartActivity(intent);
 			}
 		}

@@ -81,13 +81,13 @@ namespace SybeDex
 
 			List = FindViewById<com.refractored.components.stickylistheaders.StickyListHeadersListView>(Resource.Id.List);
 			noData = FindViewById<LinearLayout>(Resource.Id.noDataGroup);
-			TextView tx = noData.FindViewById<TextView>(Resource.Id.noDataText);
-			tx.SetTypeface(SybeDex.Medium, TypefaceStyle.Normal);
-			ImageView img = noData.FindViewById<ImageView>(Resource.Id.noDataCircleRed);
-			img.Background.SetColorFilter(AppUtils.GetColor(Resource.Color.xam_red), PorterDuff.Mode.SrcAtop);
-			ImageView img2 = noData.FindViewById<ImageView>(Resource.Id.noDataCircleWhite);
-			img2.Background.SetColorFilter(Color.White, PorterDuff.Mode.SrcAtop);
-			tx.Text = "no_data".Translate().ToUpper();
+			TextView noDataText = noData.FindViewById<TextView>(Resource.Id.noDataText);
+			noDataText.SetTypeface(SybeDex.Medium, TypefaceStyle.Normal);
+			ImageView noDataCircleRed = noData.FindViewById<ImageView>(Resource.Id.noDataCircleRed);
+			noDataCircleRed.Background.SetColorFilter(AppUtils.GetColor(Resource.Color.xam_red), PorterDuff.Mode.SrcAtop);
+			ImageView noDataCircleWhite = noData.FindViewById<ImageView>(Resource.Id.noDataCircleWhite);
+			noDataCircleWhite.Background.SetColorFilter(Color.White, PorterDuff.Mode.SrcAtop);
+			noDataText.Text = "no_data".Translate().ToUpper();
 
 			ImageView noDataLogo = noData.FindViewById<ImageView>(Resource.Id.NoDataLogo);
 

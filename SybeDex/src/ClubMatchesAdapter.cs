@@ -44,21 +44,21 @@ namespace SybeDex
 
 		public View GetHeaderView (int position, View convertView, ViewGroup parent)
 		{
-		    HeaderViewHolder d = null;
+		    HeaderViewHolder holder = null;
 
 		    if (convertView == null) {
-                d = new HeaderViewHolder();
+                holder = new HeaderViewHolder();
                 convertView = inflater.Inflate(Resource.Layout.listitem_sectionheader, parent, false);
-		        d.Title = convertView.FindViewById<TextView>(Resource.Id.team_item_title);
-				convertView.Tag = d;
+		        holder.Title = convertView.FindViewById<TextView>(Resource.Id.team_item_title);
+				convertView.Tag = holder;
 		    }else{
-                d = convertView.Tag as HeaderViewHolder;
+                holder = convertView.Tag as HeaderViewHolder;
 		    }
 
             // The header shows the date of the item at this position, which is the same for every
             // item under one header.
-            d.Title.Text = items[position].Date.ToStringNL("D").ToUpper();
-            d.Title.SetTypeface(SybeDex.Bold, TypefaceStyle.Normal);
+            holder.Title.Text = items[position].Date.ToStringNL("D").ToUpper();
+            holder.Title.SetTypeface(SybeDex.Bold, TypefaceStyle.Normal);
 
 
 			return convertView;

@@ -160,49 +160,49 @@ namespace SybeDex
 
             //#################### Filters ####################
 
-            foreach (NewsItemType newsItem in Enum.GetValues(typeof(NewsItemType)))
+            foreach (NewsItemType newsItemType in Enum.GetValues(typeof(NewsItemType)))
             {
-                var dataSubset = data.Where(item => item.Type == newsItem ).ToList();
+                var dataSubset = data.Where(item => item.Type == newsItemType ).ToList();
                 // NONE never gets an entry. UNKNOWN gets a title without a count, because it
                 // stands for every item.
-                if (newsItem != NewsItemType.NONE && newsItem != NewsItemType.UNKNOWN)
+                if (newsItemType != NewsItemType.NONE && newsItemType != NewsItemType.UNKNOWN)
                 {
                     // The media feed offers only the YOUTUBE and INSTAGRAM filters, and the news
                     // feed offers every type except those two. Every type in the enum is listed
                     // even when its count is zero, as in "... (0)".
                     if (isMedia)
                     {
-                        if (newsItem == NewsItemType.YOUTUBE || newsItem == NewsItemType.INSTAGRAM)
+                        if (newsItemType == NewsItemType.YOUTUBE || newsItemType == NewsItemType.INSTAGRAM)
                         {
                             dropDownItems.Add(new MediaFilterItem()
                             {
-                                Title = ("nieuws_filter_" + newsItem).ToLower().Translate() + " (" + dataSubset.Count + ")",
-                                Id = (int)newsItem,
-                                Type = newsItem
+                                Title = ("nieuws_filter_" + newsItemType).ToLower().Translate() + " (" + dataSubset.Count + ")",
+                                Id = (int)newsItemType,
+                                Type = newsItemType
                             });
                         }
                     }
                     else
                     {
-                        if (newsItem != NewsItemType.YOUTUBE && newsItem != NewsItemType.INSTAGRAM)
+                        if (newsItemType != NewsItemType.YOUTUBE && newsItemType != NewsItemType.INSTAGRAM)
                         {
                             dropDownItems.Add(new MediaFilterItem()
                             {
-                                Title = ("nieuws_filter_" + newsItem).ToLower().Translate() + " (" + dataSubset.Count + ")",
-                                Id = (int)newsItem,
-                                Type = newsItem
+                                Title = ("nieuws_filter_" + newsItemType).ToLower().Translate() + " (" + dataSubset.Count + ")",
+                                Id = (int)newsItemType,
+                                Type = newsItemType
                             });
                         }
                     }
                 }
-                else if (newsItem == NewsItemType.UNKNOWN)
+                else if (newsItemType == NewsItemType.UNKNOWN)
                 {
                     Console.WriteLine("UNKNOWN?");
                     dropDownItems.Add(new MediaFilterItem()
                     {
-                        Title = ("nieuws_filter_" + newsItem).ToLower().Translate(),
-                        Id = (int)newsItem,
-                        Type = newsItem
+                        Title = ("nieuws_filter_" + newsItemType).ToLower().Translate(),
+                        Id = (int)newsItemType,
+                        Type = newsItemType
                     });
                 }
             }
@@ -219,22 +219,22 @@ namespace SybeDex
 
             // The position is that of the adapter's filtered list, so the item is taken from the
             // adapter.
-            var itm = adapter[e.Position];
-            var date = itm.Date.ToString("dd MMM").ToUpper();
-            var type = itm.Type.ToString();
+            var item = adapter[e.Position];
+            var date = item.Date.ToString("dd MMM").ToUpper();
+            var type = item.Type.ToString();
 
             // Only RSS, TWITTER and MATCH open a screen. Other types, such as the media items, do
             // nothing when tapped.
-            switch (itm.Type)
+            switch (item.Type)
             {
                 case NewsItemType.RSS:
-                    this.showFeedDetail(date, type, itm.RSSEntry.Html);
+                    this.showFeedDetail(date, type, item.RSSEntry.Html);
                     break;
                 case NewsItemType.TWITTER:
-                    this.showFeedDetail(date, type, itm.Tweet.Html);
+                    this.showFeedDetail(date, type, item.Tweet.Html);
                     break;
                 case NewsItemType.Match:
-                    this.showMatchDetail(itm.Match);
+                    this.showMatchDetail(item.Match);
                     break;
             }
 
@@ -253,11 +253,11 @@ namespace SybeDex
         
         private void showMatchDetail(MatchBase item)
         {
-            var matchDetailScreen = new Intent(this.Activity, typeof(MatchDetailScreen));
-            matchDetailScreen.PutExtra("matchId", item.MatchId);
-            matchDetailScreen.PutExtra("clubTeamId", item.ClubTeamId);
-            matchDetailScreen.PutExtra("compId", item.CompId);
-            this.StartActivity(matchDetailScreen);
+            var intent = new Intent(this.Activity, typeof(MatchDetailScreen));
+            intent.PutExtra("matchId", item.MatchId);
+            intent.PutExtra("clubTeamId", item.ClubTeamId);
+            intent.PutExtra("compId", item.CompId);
+            this.StartActivity(intent);
         }
 
         /// <summary>

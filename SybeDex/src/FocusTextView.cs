@@ -11,12 +11,12 @@ namespace SybeDex
     {
 
         public FocusTextView(Context context) : base(context) { }
-        public FocusTextView(Context context, Android.Util.IAttributeSet attr) : base(context, attr) { }
-        public FocusTextView(Context context, Android.Util.IAttributeSet attr, int defStyle, int extra) : base(context, attr, defStyle, extra) { }
+        public FocusTextView(Context context, Android.Util.IAttributeSet attrs) : base(context, attrs) { }
+        public FocusTextView(Context context, Android.Util.IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes) { }
         /// <summary>
         /// Lets the runtime wrap an existing Java instance.
         /// </summary>
-        public FocusTextView(IntPtr a, Android.Runtime.JniHandleOwnership b) : base(a, b) { }
+        public FocusTextView(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         protected override void OnFocusChanged(bool gainFocus, FocusSearchDirection direction, Rect previouslyFocusedRect)
         {

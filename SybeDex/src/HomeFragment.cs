@@ -171,22 +171,22 @@ namespace SybeDex
 		private void onFeedItemClick(object sender, AdapterView.ItemClickEventArgs e) {
 			// The item is taken from the adapter whose rows were tapped, not from items, which a
 			// refresh may already have replaced.
-			NewsItem tmp = adapter[e.Position];
+			NewsItem newsItem = adapter[e.Position];
 
 			// For example a date of 3 March gives "03 MAR" under the invariant culture; other
 			// cultures give their own month abbreviation.
-			string date = tmp.Date.ToString("dd MMM").ToUpper();
-			string type = tmp.Type.ToString();
+			string date = newsItem.Date.ToString("dd MMM").ToUpper();
+			string type = newsItem.Type.ToString();
 
-			switch (tmp.Type) {
+			switch (newsItem.Type) {
 				case NewsItemType.RSS:
-					this.showFeedDetail(date, type, tmp.RSSEntry.Html);
+					this.showFeedDetail(date, type, newsItem.RSSEntry.Html);
 					break;
 				case NewsItemType.TWITTER:
-					this.showFeedDetail(date, type, tmp.Tweet.Html);
+					this.showFeedDetail(date, type, newsItem.Tweet.Html);
 					break;
 				case NewsItemType.Match:
-					this.showMatchDetail(tmp.Match);
+					this.showMatchDetail(newsItem.Match);
 					break;
 			}
 		}

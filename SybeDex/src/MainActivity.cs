@@ -488,14 +488,14 @@ namespace SybeDex
 				// visible beside the opened menu.
 				leftMenuWidth = AppUtils.GetScreenWidth (this) - leftMenuButton.Width;
 				rightMenuWidth = AppUtils.GetScreenWidth (this) - rightMenuButton.Width;
-				RelativeLayout.LayoutParams lp = new RelativeLayout.LayoutParams (leftMenuWidth, RelativeLayout.LayoutParams.MatchParent);
-				RelativeLayout.LayoutParams lp2 = new RelativeLayout.LayoutParams (rightMenuWidth, RelativeLayout.LayoutParams.MatchParent);
+				RelativeLayout.LayoutParams leftMenuParams = new RelativeLayout.LayoutParams (leftMenuWidth, RelativeLayout.LayoutParams.MatchParent);
+				RelativeLayout.LayoutParams rightMenuParams = new RelativeLayout.LayoutParams (rightMenuWidth, RelativeLayout.LayoutParams.MatchParent);
 
 				// Places the right menu just past the button width, so it lines up with the
 				// content when that content is shifted by -rightMenuWidth.
 				rightMenu.SetX (rightMenuButton.Width);
-				rightMenu.LayoutParameters = lp2;
-				leftMenu.LayoutParameters = lp;
+				rightMenu.LayoutParameters = rightMenuParams;
+				leftMenu.LayoutParameters = leftMenuParams;
 
 				// Moves the right touch strip flush against the right screen edge.
 				touchAreaRight.TranslationX = AppUtils.GetScreenWidth (this)-touchAreaRight.Width;
@@ -746,8 +746,8 @@ namespace SybeDex
 						addFavoList.Adapter = adapter;
 						// Detaching before attaching avoids stacking click handlers if setTeams
 						// runs again.
-						addFavoList.ItemClick -= addFavorite;
-						addFavoList.ItemClick += addFavorite;
+						addFavoList.ItemClick -= toggleFavorite;
+						addFavoList.ItemClick += toggleFavorite;
 						addFavoLoader.Visibility = ViewStates.Gone;
 					});
 				});
@@ -758,7 +758,7 @@ namespace SybeDex
 		/// The sender is expected to be the ListView with a TeamsAdapter set. The favourite state
 		/// is toggled by team id and the row redrawn.
 		/// </summary>
-		static void addFavorite(Object sender, AdapterView.ItemClickEventArgs e) {
+		static void toggleFavorite(Object sender, AdapterView.ItemClickEventArgs e) {
 			Console.WriteLine ("Sender : " + sender);
 			ListView listView = sender as ListView;
 			TeamsAdapter adapter = listView.Adapter as TeamsAdapter;

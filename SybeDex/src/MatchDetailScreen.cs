@@ -77,13 +77,13 @@ namespace SybeDex
             FindViewById<RelativeLayout>(Resource.Id.match_c_loader).Visibility = ViewStates.Gone;
             FindViewById<RelativeLayout>(Resource.Id.match_media_loader_container).Visibility = ViewStates.Gone;
 
-            RelativeLayout match_share = FindViewById<RelativeLayout>(Resource.Id.match_share);
-            match_share.Visibility = ViewStates.Visible;
+            RelativeLayout shareButton = FindViewById<RelativeLayout>(Resource.Id.match_share);
+            shareButton.Visibility = ViewStates.Visible;
 
-            ImageView imageView = FindViewById<ImageView>(Resource.Id.icon_share);
-            imageView.SetColorFilter(AppUtils.GetColor(Resource.Color.darkgray), PorterDuff.Mode.SrcAtop);
+            ImageView shareIcon = FindViewById<ImageView>(Resource.Id.icon_share);
+            shareIcon.SetColorFilter(AppUtils.GetColor(Resource.Color.darkgray), PorterDuff.Mode.SrcAtop);
            
-            match_share.Click += shareMatch;
+            shareButton.Click += shareMatch;
 
             // Get data from intent
             matchId = Intent.GetStringExtra("matchId");
@@ -135,12 +135,12 @@ namespace SybeDex
             await Task.Run (() => 
                 {
 
-                    var getMatch = AppData.GetMatch (matchId, clubTeamId, compId);
+                    var matchResult = AppData.GetMatch (matchId, clubTeamId, compId);
 
                     // If GetMatch returns null, nothing is shown and the loader keeps spinning.
-                    if (getMatch != null) 
+                    if (matchResult != null) 
                     {
-                        getMatch.OnSuccess (data => 
+                        matchResult.OnSuccess (data => 
                             {
                                 match = data;
 
@@ -309,10 +309,10 @@ namespace SybeDex
             return mediaFile;
         }
             
-        private void addToGallery(File mfile)
+        private void addToGallery(File mediaFile)
         {
             var mediaScanIntent = new Intent("android.intent.action.MEDIA_SCANNER_SCAN_FILE");
-            var contentUri = Android.Net.Uri.FromFile(mfile);
+            var contentUri = Android.Net.Uri.FromFile(mediaFile);
             mediaScanIntent.SetData(contentUri);
             this.SendBroadcast(mediaScanIntent);
         }

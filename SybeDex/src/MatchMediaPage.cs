@@ -115,16 +115,16 @@ namespace SybeDex
 		async Task getFeed ()
 		{
 			await Task.Run (() => {
-				var tFeed = AppData.GetMediaMatch(match.MatchId);
+				var mediaResult = AppData.GetMediaMatch(match.MatchId);
 
 				// With no request to wait on, the spinner has to be stopped here, since no
 				// OnAlways callback will run.
-				if (tFeed == null) {
+				if (mediaResult == null) {
 					ParentActivity.RunOnUiThread (() => {
 						feedRefresher.Refreshing = false;
 					});
 				} else {
-					tFeed.OnSuccess ((List<NewsItem> data) => {
+					mediaResult.OnSuccess ((List<NewsItem> data) => {
 						System.Console.WriteLine ("## GOT FEED ##");
 						ParentActivity.RunOnUiThread (() => {
 							// An empty result shows the no-data panel and keeps the old adapter
@@ -141,11 +141,11 @@ namespace SybeDex
 							}
 						});
 					});
-					tFeed.OnError ((AggregateException exception) => {
+					mediaResult.OnError ((AggregateException exception) => {
 					});
 					// Stops the spinner after both success and error, so a failed request doesn't
 					// leave it spinning.
-					tFeed.OnAlways (() => {
+					mediaResult.OnAlways (() => {
 						ParentActivity.RunOnUiThread (() => {
 							feedRefresher.Refreshing = false;
 						});

@@ -527,9 +527,9 @@ namespace SybeDex
             {
                 MapsInitializer.Initialize(ParentActivity);
             }
-            catch (Android.Gms.Common.GooglePlayServicesNotAvailableException e2)
+            catch (Android.Gms.Common.GooglePlayServicesNotAvailableException ex)
             {
-                Toast.MakeText(ParentActivity, "catch google playservices not available exeption :" + e2.Message, ToastLength.Short).Show();
+                Toast.MakeText(ParentActivity, "catch google playservices not available exeption :" + ex.Message, ToastLength.Short).Show();
             }
 
             // map is set only here, and getInfo uses it after this point, so the marker and camera
@@ -777,7 +777,7 @@ namespace SybeDex
                         }
                     });
 
-                    result.OnError(a =>
+                    result.OnError(ex =>
                     {
                         ParentActivity.RunOnUiThread(() =>
                         {
@@ -854,7 +854,7 @@ namespace SybeDex
                         }
                     });
 
-                    result.OnError(a =>
+                    result.OnError(ex =>
                     {
                         ParentActivity.RunOnUiThread(() =>
                         {

@@ -48,11 +48,11 @@ namespace SybeDex
 
 			items = new List<DefaultItem>();
 
-			AppResult<List<PaginaDWS>> infoRes = AppData.GetPages();
-			if (infoRes != null) {
+			AppResult<List<PaginaDWS>> pagesResult = AppData.GetPages();
+			if (pagesResult != null) {
 				// The callback may run off the UI thread, so the adapter and loader are only
 				// touched through RunOnUiThread.
-				infoRes.OnSuccess((List<PaginaDWS> data) => {
+				pagesResult.OnSuccess((List<PaginaDWS> data) => {
 
 					if (data != null) {
 						foreach (PaginaDWS item in data) {
@@ -77,7 +77,7 @@ namespace SybeDex
 					}
 				});
 
-				infoRes.OnError((AggregateException ex) => {
+				pagesResult.OnError((AggregateException ex) => {
 					Activity.RunOnUiThread(() => {
 						this.loader.Visibility = ViewStates.Gone;
 					});

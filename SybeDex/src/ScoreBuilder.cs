@@ -110,13 +110,13 @@ namespace SybeDex
         /// <summary>
         /// Missing statistics stop loading and report success with only the items gathered so far.
         /// </summary>
-        public void SetStats(Match info = null, MatchStatistics stats = null)
+        public void SetStats(Match match = null, MatchStatistics stats = null)
         {
-            if (!Object.Equals(info, null) && !Object.Equals(stats, null))
+            if (!Object.Equals(match, null) && !Object.Equals(stats, null))
             {
                 items.Add(new ScoreItem()
                 {
-                    Match = info,
+                    Match = match,
                     MatchStats = stats
                 });
 

@@ -63,7 +63,7 @@ namespace SybeDex
 
 					});
 
-					appResult.OnError(result =>
+					appResult.OnError(ex =>
 					{
 						ParentActivity.RunOnUiThread(new Action(delegate
 						{

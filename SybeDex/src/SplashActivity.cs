@@ -86,8 +86,8 @@ namespace SybeDex
             {
                 // The last segment of the package id becomes the club code, with underscores
                 // turned into hyphens. For example "a.b.my_club" gives "my-club".
-                string[] idn = AppUtils.AppIdentifier().Split('.');
-                SybeDex.ClubCode = idn[idn.Length - 1];
+                string[] packageParts = AppUtils.AppIdentifier().Split('.');
+                SybeDex.ClubCode = packageParts[packageParts.Length - 1];
                 SybeDex.ClubCode = SybeDex.ClubCode.Replace('_', '-');
                 // Saving the code means later starts take the first branch and skip this parsing.
                 AppUtils.SaveSetting(AppConstants.CLUBCODE, SybeDex.ClubCode);
@@ -157,9 +157,9 @@ namespace SybeDex
                     int count = permissions.Length;
                     int granted = 0;
 
-                    foreach(Android.Content.PM.Permission per in grantResults)
+                    foreach(Android.Content.PM.Permission grantResult in grantResults)
                     {
-                        if(per == Android.Content.PM.Permission.Granted)
+                        if(grantResult == Android.Content.PM.Permission.Granted)
                         {
                             granted++;
                         }

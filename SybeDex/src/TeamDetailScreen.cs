@@ -145,7 +145,7 @@ namespace SybeDex
 						}
 					});
 
-					result.OnError (delegate(AggregateException obj) {
+					result.OnError (delegate(AggregateException ex) {
 						RunOnUiThread (() => {															
                             ToggleData(false);
 						});
@@ -649,35 +649,35 @@ namespace SybeDex
         /// success, on error, or when no request could be made. SetStats either moves on to the
         /// next match or raises Completed.
         /// </summary>
-        private void LoadStats(MatchBase info)
+        private void LoadStats(MatchBase match)
         {            
 
 			MatchStatistics.TeamStatistic stats = null;
 
-            AppResult<MatchStatistics> result = AppData.GetTeamStatistics(info);
+            AppResult<MatchStatistics> result = AppData.GetTeamStatistics(match);
 
 			if (result != null) {				
 				result.OnSuccess(delegate (MatchStatistics statsData) {
 					Console.WriteLine("STATISTICS : SUCCESS" + statsData.ThuisTeam.Ranking);
 					// A home ranking of 0 is read as "no statistics for this match", and
-					// SetStats(info, null) then ends the whole run.
+					// SetStats(match, null) then ends the whole run.
 					if (statsData.ThuisTeam.Ranking != 0) {
 						// Keeps the opponent's side. When the club plays at home the away team is
 						// the opponent, and the other way round.
-						stats = info.ThuisTeamIsOfClub ? statsData.UitTeam : statsData.ThuisTeam;
-						SetStats(info, stats);
+						stats = match.ThuisTeamIsOfClub ? statsData.UitTeam : statsData.ThuisTeam;
+						SetStats(match, stats);
 					} else {
-						SetStats(info, null);
+						SetStats(match, null);
 					}
 				});
 
-				result.OnError(delegate (AggregateException a) {
+				result.OnError(delegate (AggregateException ex) {
 					Console.WriteLine("STATISTICS : ERROR");
-					SetStats(info, null);
+					SetStats(match, null);
 				});
             } else
             {
-                SetStats(info, null);
+                SetStats(match, null);
             }
         }
 
@@ -696,11 +696,11 @@ namespace SybeDex
         /// appends one item, then either finishes the run (when current has reached total) or
         /// advances current and loads the next one.
         /// </summary>
-        public void SetStats(MatchBase info, MatchStatistics.TeamStatistic stats)
+        public void SetStats(MatchBase match, MatchStatistics.TeamStatistic stats)
         {            
-            if (!Object.Equals(info, null) && !Object.Equals(stats, null))
+            if (!Object.Equals(match, null) && !Object.Equals(stats, null))
             {
-                items.Add(new MatchItem { MatchBase = info, Stats = stats });
+                items.Add(new MatchItem { MatchBase = match, Stats = stats });
 
                 // total is the index of the last match (Count - 1), so with 3 matches the run
                 // completes after current 0, 1 and 2.
@@ -761,7 +761,7 @@ namespace SybeDex
 					}
 				});
 
-				result.OnError(delegate (AggregateException a) {
+				result.OnError(delegate (AggregateException ex) {
 					completedArgs.Message = "no result";
 					completedArgs.Success = false;
 					completedArgs.Items = new List<MatchItem>();

@@ -144,25 +144,25 @@ namespace SybeDex
 		int[] GetSectionIndices() 
 		{
 			List<int> list = new List<int>();
-			DateTime lastRaceDate = items[0].Date;
+			DateTime lastDate = items[0].Date;
 			list.Add(0);
 			for (int i = 1; i < items.Count; i++) 
 			{
-				if (items[i].Date != lastRaceDate) 
+				if (items[i].Date != lastDate) 
 				{
-					lastRaceDate = items[i].Date;
+					lastDate = items[i].Date;
 					list.Add(i);
 				}
 			}
 
-			int[] distinctGroupingCharacters = new int[list.Count];
+			int[] sectionStarts = new int[list.Count];
 
 			for (int i = 0; i < list.Count; i++)
 			{
-				distinctGroupingCharacters [i] = list [i];
+				sectionStarts [i] = list [i];
 			}
 
-			return distinctGroupingCharacters;
+			return sectionStarts;
 		}
 
 		public void Restore()
@@ -229,15 +229,15 @@ namespace SybeDex
 				view.Tag = viewHolder;
 			}
 
-			var matchItem = items [position];
+			var match = items [position];
 
-			viewHolder.HomeTitle.Text = matchItem.ThuisClub;
+			viewHolder.HomeTitle.Text = match.ThuisClub;
 			viewHolder.HomeTitle.SetTypeface (SybeDex.Medium, TypefaceStyle.Normal);
 
-			viewHolder.AwayTitle.Text = matchItem.UitClub;
+			viewHolder.AwayTitle.Text = match.UitClub;
 			viewHolder.AwayTitle.SetTypeface (SybeDex.Medium, TypefaceStyle.Normal);
 
-			viewHolder.Info.Text = matchItem.StateText;
+			viewHolder.Info.Text = match.StateText;
 			viewHolder.Info.SetTypeface (SybeDex.Bold, TypefaceStyle.Normal);
 
 			// Both badges are reset to the neutral colours first because recycled rows may still
@@ -250,29 +250,29 @@ namespace SybeDex
 
 			// Only one side is highlighted in the club colour; if both teams belong to the club,
 			// only the home side is.
-			if (matchItem.ThuisTeamIsOfClub) 
+			if (match.ThuisTeamIsOfClub) 
 			{
 				viewHolder.HomeIconBackground.Background.SetColorFilter (Color.ParseColor(SybeDex.Color), PorterDuff.Mode.SrcAtop);
 			}
-			else if (matchItem.UitTeamIsOfClub) 
+			else if (match.UitTeamIsOfClub) 
 			{
 				viewHolder.AwayIconBackground.Background.SetColorFilter (Color.ParseColor(SybeDex.Color), PorterDuff.Mode.SrcAtop);
 			}
 
 			// Without a logo URL the icon is cleared, so a recycled row shows no previous
 			// match's logo.
-			if (!string.IsNullOrEmpty (matchItem.ThuisLogo))
+			if (!string.IsNullOrEmpty (match.ThuisLogo))
 			{
-				Picasso.With (context).Load (matchItem.ThuisLogo).Fit ().CenterInside ().Into (viewHolder.HomeIcon);
+				Picasso.With (context).Load (match.ThuisLogo).Fit ().CenterInside ().Into (viewHolder.HomeIcon);
 			}
 			else
 			{
 				Picasso.With (context).Load ((string)null).Into (viewHolder.HomeIcon);
 			}
 
-			if (!string.IsNullOrEmpty (matchItem.UitLogo))
+			if (!string.IsNullOrEmpty (match.UitLogo))
 			{
-				Picasso.With (context).Load (matchItem.UitLogo).Fit ().CenterInside ().Into (viewHolder.AwayIcon);
+				Picasso.With (context).Load (match.UitLogo).Fit ().CenterInside ().Into (viewHolder.AwayIcon);
 			}
 			else
 			{

@@ -216,14 +216,14 @@ namespace SybeDex
             }
 
             var sectionIndices = new List<int>();
-            string lastFirstChar = items[0].Periode;
+            string lastPeriode = items[0].Periode;
             sectionIndices.Add(0);
 
             for (int i = 1; i < items.Count; i++)
             {
-                if (items[i].Periode != lastFirstChar)
+                if (items[i].Periode != lastPeriode)
                 {
-                    lastFirstChar = items[i].Periode;
+                    lastPeriode = items[i].Periode;
                     sectionIndices.Add(i);
                 }
             }

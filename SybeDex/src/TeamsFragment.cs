@@ -142,14 +142,14 @@ namespace SybeDex
 
                 switch (items[e.Position].Title.ToLower())
                 {
-                    case var expression when expression == "teams_cluboverzicht".Translate().ToLower():
+                    case var title when title == "teams_cluboverzicht".Translate().ToLower():
 
                         intent = new Intent(this.Activity, typeof(ClubDetailScreen));
                         StartActivity(intent);
 
                         break;
 
-                    case var expression when expression == "teams_afgelastingen".Translate().ToLower():
+                    case var title when title == "teams_afgelastingen".Translate().ToLower():
 
                         intent = new Intent(this.Activity, typeof(CanceledDetailScreen));
                         StartActivity(intent);

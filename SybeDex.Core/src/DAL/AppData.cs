@@ -200,19 +200,19 @@ namespace SybeDex.DAL
     {
         return PerformWork(() =>
         {
-            List<Team> vals;
+            List<Team> teams;
             if (!string.IsNullOrEmpty(categorie))
             {
                 // Case-insensitive match on category; a team with no Categorie is left out.
-                vals = ApiGetTeams().Where(t => t.Categorie != null && t.Categorie.ToLower().Equals(categorie.ToLower())).ToList();
+                teams = ApiGetTeams().Where(t => t.Categorie != null && t.Categorie.ToLower().Equals(categorie.ToLower())).ToList();
             }
             else
             {
                 // Returns a copy so callers can change the list without touching the shared Teams
                 // list.
-                vals = ApiGetTeams().Select(t => t).ToList();
+                teams = ApiGetTeams().Select(t => t).ToList();
             }
-            return vals;
+            return teams;
         });
     }
 
@@ -673,7 +673,7 @@ namespace SybeDex.DAL
                 if (bronnen.Count > 0)
                 {
                     Debug.WriteLine("RSS : " + bronnen[0]);
-                    RSSParser<RSSEntry> parser = new RSSParser<RSSEntry>(bronnen[0]);
+                    RSSParser parser = new RSSParser(bronnen[0]);
                     parser.Refresh();
                     list = parser.AllItems;
 
@@ -702,7 +702,7 @@ namespace SybeDex.DAL
                 List<RSSFeed> bronnen = Config.Rss.Where(r => r.Prof_rss == "1").ToList();
                 if (bronnen.Count > 0)
                 {
-                    RSSParser<RSSEntry> parser = new RSSParser<RSSEntry>(bronnen[0]);
+                    RSSParser parser = new RSSParser(bronnen[0]);
                     parser.Refresh();
                     list = parser.AllItems;
 

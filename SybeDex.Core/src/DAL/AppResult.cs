@@ -13,8 +13,8 @@ namespace SybeDex.DAL
         {
         }
 
-        public AppResult(Task<object> task, CancellationTokenSource token)
-            : base(task, token)
+        public AppResult(Task<object> task, CancellationTokenSource cts)
+            : base(task, cts)
         {
         }
 

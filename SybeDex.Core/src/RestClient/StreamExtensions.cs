@@ -5,17 +5,17 @@ namespace SybeDex.RestClient
 {
   public static class StreamExtensions
   {
-    public static string GetUTF8ResponseString(this Stream webRequestStream)
+    public static string GetUTF8ResponseString(this Stream responseStream)
     {
       byte[] bytes = new byte[1024];
       int index = 0;
-      using (webRequestStream)
+      using (responseStream)
       {
         while (true)
         {
           // Fills the buffer from index on; the capacity doubles whenever it fills, so a 3000-byte
           // body grows it 1024, 2048, 4096.
-          int count = webRequestStream.Read(bytes, index, bytes.Length - index);
+          int count = responseStream.Read(bytes, index, bytes.Length - index);
           if (count == 0)
             break;
           index += count;

@@ -99,11 +99,11 @@ namespace SybeDex.SAL
 
 		private async Task<T> getAPIRecord<T>(string resource, string parameters)
 		{
-			var restAPI = await getAPIData<T>(resource, parameters);
+			var response = await getAPIData<T>(resource, parameters);
 			// Only the first entry is used; an empty list gives default(T), which is null for
 			// reference types.
-			if (restAPI.List.Count > 0)
-				return restAPI.List[0];
+			if (response.List.Count > 0)
+				return response.List[0];
 			return default(T);
 		}
 
@@ -116,12 +116,12 @@ namespace SybeDex.SAL
 		{
 			Debug.WriteLine(_baseUrl + resource + parameters);
             var request = new RestRequest(resource + parameters);
-            var restAPI = await _restClient.ExecuteGetTaskAsync<ListResponse<T>>(request);
+            var response = await _restClient.ExecuteGetTaskAsync<ListResponse<T>>(request);
             // Failures RestSharp reports through ErrorException come back as a thrown exception
             // wrapping it.
-            if( restAPI.ErrorException != null )
-                throw new Exception("ApiParser - ", restAPI.ErrorException);
-            return restAPI.Data;
+            if( response.ErrorException != null )
+                throw new Exception("ApiParser - ", response.ErrorException);
+            return response.Data;
 		}
 
 		/// <summary>

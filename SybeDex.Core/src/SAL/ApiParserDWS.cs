@@ -84,15 +84,15 @@ namespace SybeDex.SAL
             {
                 wc.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
                 wc.Headers.Add("x-apikey", "YOUR_API_KEY");
-                var parameters1 = new System.Collections.Specialized.NameValueCollection();
-                parameters1.Add("xpost", "0");
-                parameters1.Add("file", file.File);
-                parameters1.Add("title", file.Title);
-                parameters1.Add("description", file.Description);
-                parameters1.Add("filename", file.Filename);
-                parameters1.Add("filetype", file.Filetype);
+                var parameters = new System.Collections.Specialized.NameValueCollection();
+                parameters.Add("xpost", "0");
+                parameters.Add("file", file.File);
+                parameters.Add("title", file.Title);
+                parameters.Add("description", file.Description);
+                parameters.Add("filename", file.Filename);
+                parameters.Add("filetype", file.Filetype);
 
-                var response = wc.UploadValues(url, "POST", parameters1);
+                var response = wc.UploadValues(url, "POST", parameters);
                 var responseString = Encoding.UTF8.GetString(response);
 
                 var result = JsonConvert.DeserializeObject<MediaUploadResponse>(responseString);
@@ -224,8 +224,8 @@ namespace SybeDex.SAL
 
         public ListResponse<T> GetAPIList<T>(bool loginrequired = true)
         {
-            var url = ApiCalls[typeof (T).Name.ToLower()];
-            return GetAPIList<T>(url, "", loginrequired);
+            var resource = ApiCalls[typeof (T).Name.ToLower()];
+            return GetAPIList<T>(resource, "", loginrequired);
         }
 
 

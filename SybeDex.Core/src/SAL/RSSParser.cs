@@ -8,7 +8,7 @@ using SybeDex.BL;
 
 namespace SybeDex.SAL
 {
-    public class RSSParser<RSSEntry> : XmlFeedParserBase<BL.RSSEntry>
+    public class RSSParser : XmlFeedParserBase<RSSEntry>
     {
         private readonly RSSFeed _feed;
 
@@ -17,7 +17,7 @@ namespace SybeDex.SAL
             _feed = feed;
         }
 
-        protected override System.Collections.Generic.List<BL.RSSEntry> ParseXml(string xml)
+        protected override System.Collections.Generic.List<RSSEntry> ParseXml(string xml)
         {
             Debug.WriteLine("Starting Parsing XML from : " + FeedId);
             // An empty download yields null rather than an empty list, and Refresh stores that
@@ -44,19 +44,19 @@ namespace SybeDex.SAL
                 xdoc = XDocument.Load(reader);
             }
             return (
-                        from items in xdoc.Descendants("item")
-                        select new BL.RSSEntry
+                        from item in xdoc.Descendants("item")
+                        select new RSSEntry
                             {
-                                Title = items.TryGetElementValue("title"),
-                                Content = items.TryGetElementValue("description"),
+                                Title = item.TryGetElementValue("title"),
+                                Content = item.TryGetElementValue("description"),
                                 FeedId = FeedId,
-                                Url = items.TryGetElementValue("link"),
+                                Url = item.TryGetElementValue("link"),
                                 FeedSource = _feed.Bronvermelding,
-                                Published = items.Element("pubDate") != null ? ParseDateTime(items.TryGetElementValue("pubDate")) : (DateTime?)null,
+                                Published = item.Element("pubDate") != null ? ParseDateTime(item.TryGetElementValue("pubDate")) : (DateTime?)null,
                                 Image =
-                                    (items.Element("enclosure") != null
-                                     && items.Element("enclosure").Attribute("url") != null)
-                                        ? items.Element("enclosure").Attribute("url").Value
+                                    (item.Element("enclosure") != null
+                                     && item.Element("enclosure").Attribute("url") != null)
+                                        ? item.Element("enclosure").Attribute("url").Value
                                         : null,
                             }
                    ).ToList();
