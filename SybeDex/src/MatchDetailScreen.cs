@@ -19,8 +19,6 @@ using Square.Picasso;
 using Java.IO;
 using Console = System.Console;
 
-// MATCH DETAIL SCREEN + PAGER
-
 namespace SybeDex
 {
     [Activity(ScreenOrientation = ScreenOrientation.Portrait, Theme = "@style/MyTheme")]
