@@ -106,10 +106,15 @@ namespace Device
                 output.Flush();
             }
             output.Flush();
-            // The app's work still under way ends with it, as when a phone closes an app; Mono could hang waiting for it after Main.
-            Environment.Exit(Host.Stopped ? 1 : 0);
+            Console.Error.Flush();
+            // The app's work still under way ends with it, as when a phone closes an app. Mono's own shutdown
+            // (after Main, and in Environment.Exit) could wait for that work, so the process ends without it.
+            _exit(Host.Stopped ? 1 : 0);
             return 0;
         }
+
+        [System.Runtime.InteropServices.DllImport("libc")]
+        private static extern void _exit(int status);
 
         /// <summary>Does one command; gives back what it prints, if anything.</summary>
         private static string Run(string[] words)
