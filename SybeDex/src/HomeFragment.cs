@@ -10,7 +10,6 @@ using Android.Graphics;
 using Android.Support.V4.View;
 using Square.Picasso;
 using Lsjwzh.Widget.MaterialLoadingProgressBar;
-using com.refractored.components;
 using DK.Ostebaronen.Droid.ViewPagerIndicator;
 using Android.OS;
 
